@@ -1,0 +1,8 @@
+namespace PCM.Context.Entity
+{
+    public class ChipType
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using DateCollection.Common;
+
+namespace PCMDataCollector
+{
+    public class PCMConfig
+    {
+        /// <summary>
+        /// Returns the configuration list for starting the sampling.
+        /// </summary>
+        /// <returns>List of offset/value configuration entries.</returns>
+        public static List<ECPM1Config> GetStartConfig()
+        {
+            List<ECPM1Config> AOAC3Config = new List<ECPM1Config>
+            {
+                new ECPM1Config{ offset = 0xA,  value = 0x0},
+                new ECPM1Config{ offset = 0xB,  value = 0x1}
+            };
+            return AOAC3Config;
+        }
+
+
+        public static List<ECPM1Config> GetSamplingConfig(uint frequency)
+        {
+            List<ECPM1Config> samplingConfig = new List<ECPM1Config>
+            {
+                new ECPM1Config{ offset = 0xA,  value = 0x1},
+                new ECPM1Config{ offset = 0xB,  value = 0x0},
+                new ECPM1Config{ offset = 0xA,  value = 0x2},
+                new ECPM1Config{ offset = 0xB,  value = (uint)(frequency > 0 ? frequency - 1: 0)},
+            };
+            return samplingConfig;
+        }
+
+        /// <summary>
+        /// Returns the configuration list for stopping the sampling.
+        /// </summary>
+        /// <returns>List of offset/value configuration entries.</returns>
+        public static List<ECPM1Config> GetStopConfig()
+        {
+            List<ECPM1Config> PSConfig = new List<ECPM1Config>
+            {
+                new ECPM1Config{ offset = 0xA,  value = 0x0},
+                new ECPM1Config{ offset = 0xB,  value = 0x0}
+            };
+            return PSConfig;
+        }
+    }
+}

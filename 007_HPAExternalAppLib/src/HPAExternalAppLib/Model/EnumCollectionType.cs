@@ -1,0 +1,4 @@
+namespace HPAExternalAppLib.Model
+{
+    public enum EnumCollectionType { NONE, DAILY, HOURLY, ON_DEMAND };
+}

@@ -1,0 +1,4 @@
+namespace HPAExternalAppLib.Model
+{
+    public enum EnumDataOutputChannel { None, Kinesis, Error, IoT };
+}

@@ -1,0 +1,4 @@
+namespace HPAExternalAppLib.Model
+{
+    public enum EnumOutputDataKind { None, ARRAY, OBJECT, MIX };
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace HPAExternalAppLib.Model.ExternalConnectors
+{
+    public interface IAcknowledge
+    {
+        void OnComplete(ISender sender);
+
+        void OnError(ISender sender, Exception ex);
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace HPAExternalAppLib.Model.ExternalConnectors
+{
+    public interface IExternalDataCollectionNotifier
+    {
+        string Name { get; }
+
+        void AttachOnCollectionNotifier(Delegate action);
+    }
+}

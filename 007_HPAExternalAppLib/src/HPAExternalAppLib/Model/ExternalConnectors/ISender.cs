@@ -1,0 +1,7 @@
+namespace HPAExternalAppLib.Model.ExternalConnectors
+{
+    public interface ISender
+    {
+        string Name { get; }
+    }
+}

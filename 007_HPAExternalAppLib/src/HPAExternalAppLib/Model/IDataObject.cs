@@ -1,0 +1,7 @@
+namespace HPAExternalAppLib.Model
+{
+    public interface IDataObject
+    {
+        string Datetime { get; set; }
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using System.Management;
+
+namespace DateCollection.Common
+{
+    public static class BiosHelper
+    {
+        /// <summary>
+        /// IsSmartBatterySupported
+        /// </summary>
+        /// <returns>is support or not</returns>
+        public static bool IsSmartBatterySupported()
+        {
+            bool isSupport = false;
+            try
+            {
+                ManagementObjectSearcher mosSS = new ManagementObjectSearcher(Constants.QUERY_CMD_STRING);
+                ManagementObjectCollection queryCol = mosSS.Get();
+                foreach (ManagementObject mo in queryCol)
+                {
+                    isSupport = true;
+                    break;
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Instance.WriteLog(ErrorLevel.Error, Constants.FAILED_TO_QUERY + ex.Message);
+            }
+
+            return isSupport;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace DateCollection.Common
+{
+     [Serializable]
+    public enum CollectorType
+    {
+       PCM ,
+    }
+}

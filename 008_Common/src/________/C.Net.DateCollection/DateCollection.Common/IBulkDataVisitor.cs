@@ -1,0 +1,9 @@
+namespace DateCollection.Common
+{
+    public interface IBulkDataVisitor
+    {
+        void VisitDataElement(PcmDataElement pcmDataElement);
+
+        void InsertData();
+    }
+}

@@ -1,0 +1,9 @@
+using Newtonsoft.Json;
+
+namespace DateCollection.Common
+{
+    public interface IDataElement
+    {
+        void Accept(IBulkDataVisitor visitor);
+    }
+}
