@@ -26,12 +26,12 @@ namespace DataCollectionManager
         {
             if (dataElements.Count > 0)
             {
-                IDataCollector dataCollector = DataCollectorFactory.GetCollector(DataType.SOFTWAREMEASURE_ENDPOINT_SOFTWARE);
+                IDataCollector dataCollector = DataCollectorFactory.GetCollector(DataType.PCM_CHARGER);
                 if (dataCollector != null)
                 {
                     List<IDataElement> results = dataCollector.InsertDataSync(dataElements);
-                    Logger.Instance.WriteLog(ErrorLevel.INFO, Messages.INFO_INSERT_DB);
-                    DataCallbackDelegate dataCallbackDelegate = DataCollectorFactory.GetDelegate(DataType.SOFTWAREMEASURE_ENDPOINT_SOFTWARE);
+                    Logger.Instance.WriteLog(ErrorLevel.Info, Messages.INFO_INSERT_DB);
+                    DataCallbackDelegate dataCallbackDelegate = DataCollectorFactory.GetDelegate(DataType.PCM_CHARGER);
                     if (dataCallbackDelegate != null)
                     {
                         dataCallbackDelegate.Invoke(results);

@@ -36,7 +36,7 @@ namespace DataCollectionManager
         {
             if (!collectors.ContainsKey(collectorType))
             {
-                Logger.Instance.WriteLog(ErrorLevel.WARN, string.Format(Messages.ERROR_COLLECTOR_NOT_AVAILABLE, collectorType));
+                Logger.Instance.WriteLog(ErrorLevel.Warning, string.Format(Messages.ERROR_COLLECTOR_NOT_AVAILABLE, collectorType));
                 return null;
             }
             return collectors[collectorType];
@@ -63,11 +63,11 @@ namespace DataCollectionManager
         /// <returns>CollectorType</returns>
         public static CollectorType? GetCollectorTypeByDataType(DataType dataType)
         {
-            if (dataType == DataType.SOFTWAREMEASURE_ENDPOINT_HARDWARE || dataType == DataType.SOFTWAREMEASURE_ENDPOINT_SOFTWARE)
+            if (dataType == DataType.PCM_SENSOR || dataType == DataType.PCM_CHARGER)
             {
-                return CollectorType.HARDWARE_SOFTWARE_COLLECT;
+                return CollectorType.PCM;
             }
-            Logger.Instance.WriteLog(ErrorLevel.WARN, string.Format(Messages.ERROR_NO_MAPPING, dataType));
+            Logger.Instance.WriteLog(ErrorLevel.Warning, string.Format(Messages.ERROR_NO_MAPPING, dataType));
             return null;
         }
         /// <summary>
@@ -87,7 +87,7 @@ namespace DataCollectionManager
         {
             if (!dataCallbackDelegates.ContainsKey(dataType))
             {
-                Logger.Instance.WriteLog(ErrorLevel.WARN, string.Format(Messages.ERROR_DELEGATE_NOT_AVAILABLE, dataType));
+                Logger.Instance.WriteLog(ErrorLevel.Warning, string.Format(Messages.ERROR_DELEGATE_NOT_AVAILABLE, dataType));
                 return null;
             }
             return dataCallbackDelegates[dataType];

@@ -86,12 +86,12 @@ namespace DataCollectionManager
 
             GetSupportedCollectorTypesImpl();
             // PCM1に対応している場合はPcmDataCollectorを生成
-            if (supportedCollectorTypes.Contains(CollectorType.PCM1))
+            if (supportedCollectorTypes.Contains(CollectorType.PCM))
             {
                 var pcmDataCollector = new PcmDataCollector(new PcmSampleDataRepository(clientID));
                 pcmDataCollector.ExecuteECPM1WriteWMI = new Func<List<ECPM1Config>, bool>(SendCommandInsertOrUpdateData2);
                 _wmiNoticeMightLostSamplingRate = pcmDataCollector.ecSamplingRate;
-                DataCollectorFactory.RegisterCollector(CollectorType.PCM1, pcmDataCollector);
+                DataCollectorFactory.RegisterCollector(CollectorType.PCM, pcmDataCollector);
             }
             Logger.Instance.WriteLog(ErrorLevel.Info, DriverInstallFailed ? Strings.DriverInstallFailedLog() : Strings.DriverInstallSucceededLog());
             Logger.Instance.WriteLog(ErrorLevel.Info, IsAdmin ? Strings.RunAsAdminLog() : Strings.NotRunAsAdminLog());
@@ -136,13 +136,13 @@ namespace DataCollectionManager
             WriteBuf[1] = 0x01;
             WriteBuf[2] = Convert.ToByte(commandSendMaxTryCount);
             byte[] recvBuf;
-            _wmi.ExecuteWmiMethod(WmiCommandECWrite, WmiCommandTypeEC, 130u, SizeOut.SizeOut0, WriteBuf, out recvBuf);
+            _wmi.ExecuteWmiMethod(WmiCommandECWrite, WmiCommandTypeEC, 130u, SizeOut.SIZE_0, WriteBuf, out recvBuf);
 
             var WriteReadBuf = new byte[2];
             WriteReadBuf[0] = Convert.ToByte(CommandGetSupportDevices);
             WriteReadBuf[1] = 0x01;
             byte[] readBuf;
-            if (_wmi.ExecuteWmiMethod(WmiCommandECRead, WmiCommandTypeEC, 2u, SizeOut.SizeOut128, WriteReadBuf, out readBuf))
+            if (_wmi.ExecuteWmiMethod(WmiCommandECRead, WmiCommandTypeEC, 2u, SizeOut.SIZE_128, WriteReadBuf, out readBuf))
             {
                 int stat = Convert.ToInt32(readBuf[0]);
                 if (stat == commandSendMaxTryCount)
@@ -150,7 +150,7 @@ namespace DataCollectionManager
                     WriteReadBuf[0] = Convert.ToByte(CommandGetSupportDevicesLow);
                     WriteReadBuf[1] = 0x01;
                     byte[] recvBuf2;
-                    if (_wmi.ExecuteWmiMethod(WmiCommandECRead, WmiCommandTypeEC, 2u, SizeOut.SizeOut128, WriteReadBuf, out recvBuf2))
+                    if (_wmi.ExecuteWmiMethod(WmiCommandECRead, WmiCommandTypeEC, 2u, SizeOut.SIZE_128, WriteReadBuf, out recvBuf2))
                     {
                         BitArray bits = new BitArray(new byte[] { recvBuf2[0] });
                         bool[] bitArray = new bool[8];
@@ -386,7 +386,7 @@ namespace DataCollectionManager
                     WriteBuf[1] = 0x01;
                     WriteBuf[2] = Convert.ToByte(config.value);
                     byte[] writeResult;
-                    if (!_wmi.ExecuteWmiMethod(WmiCommandECWrite, WmiCommandTypeEC, 130u, SizeOut.SizeOut0, WriteBuf, out writeResult))
+                    if (!_wmi.ExecuteWmiMethod(WmiCommandECWrite, WmiCommandTypeEC, 130u, SizeOut.SIZE_0, WriteBuf, out writeResult))
                     {
                         sendCommandResult = false;
                         Logger.Instance.WriteLog(ErrorLevel.Debug, Strings.EcWriteFailedLog());
@@ -398,7 +398,7 @@ namespace DataCollectionManager
                     WriteReadBuf[1] = 0x01;
 
                     byte[] recvBuf;
-                    if (_wmi.ExecuteWmiMethod(WmiCommandECRead, WmiCommandTypeEC, 2u, SizeOut.SizeOut128, WriteReadBuf, out recvBuf) && recvBuf[0] != WriteBuf[2])
+                    if (_wmi.ExecuteWmiMethod(WmiCommandECRead, WmiCommandTypeEC, 2u, SizeOut.SIZE_128, WriteReadBuf, out recvBuf) && recvBuf[0] != WriteBuf[2])
                     {
                         sendCommandResult = false;
                         Logger.Instance.WriteLog(ErrorLevel.Debug, Strings.EcVerifyMismatchLogPrefix() + BitConverter.ToString(WriteBuf, 0, 3) + Strings.EcVerifyMismatchLogSeparator() + BitConverter.ToString(recvBuf, 0, 1));
@@ -455,7 +455,7 @@ namespace DataCollectionManager
                     return ResultFailure;
                 }
                 // 対応はしていたが、ドライバチェックでこけていた場合
-                if (supportedCollectorTypes.Contains(CollectorType.PCM1) && !IsDriverSupported())
+                if (supportedCollectorTypes.Contains(CollectorType.PCM) && !IsDriverSupported())
                 {
                     return ResultDriverNotSupported;
                 }
@@ -543,10 +543,10 @@ namespace DataCollectionManager
                 UnRegisterWMIEvent();
 
                 // クライアントのステータスをチェック
-                if (FileUtil.IsTheLastOneStatus(clientId, CollectorType.PCM1) == false)
+                if (FileUtil.IsTheLastOneStatus(clientId, CollectorType.PCM) == false)
                 {
                     // 起動状態からクライアントを削除して返却
-                    FileUtil.RemoveStartStatus(clientId, CollectorType.PCM1);
+                    FileUtil.RemoveStartStatus(clientId, CollectorType.PCM);
                     Logger.Instance.WriteLog(ErrorLevel.Info, Strings.ClientStoppedLogPrefix() + clientId + Strings.ClientStoppedLogSuffix());
                     return true;
                 }
@@ -584,10 +584,10 @@ namespace DataCollectionManager
         /// </summary>
         public void RegisterCallback(CollectorType collectorType, DataCallbackDelegate callback)
         {
-            if (collectorType == CollectorType.PCM1)
+            if (collectorType == CollectorType.PCM)
             {
-                DataCollectorFactory.RegisterDelegate(DataType.AccelControl, callback);
-                DataCollectorFactory.RegisterDelegate(DataType.GyroControl, callback);
+                DataCollectorFactory.RegisterDelegate(DataType.PCM_SENSOR, callback);
+                DataCollectorFactory.RegisterDelegate(DataType.PCM_CHARGER, callback);
             }
         }
 
@@ -835,7 +835,7 @@ namespace DataCollectionManager
                         var WriteReadBuf = new byte[1];
 
                         byte[] recvBuf;
-                        var res = this._wmi.ExecuteWmiMethod(WmiCommandECNotify, WmiCommandTypeNotify, 1u, SizeOut.SizeOut4096, WriteReadBuf, out recvBuf);
+                        var res = this._wmi.ExecuteWmiMethod(WmiCommandECNotify, WmiCommandTypeNotify, 1u, SizeOut.SIZE_4096, WriteReadBuf, out recvBuf);
                         if (res)
                         {
                             bufOut = recvBuf;
@@ -849,12 +849,12 @@ namespace DataCollectionManager
                             }
                             else
                             {
-                                Logger.Instance.WriteLog(ErrorLevel.Warn, Strings.ReceiveSensorDataRetryLogPrefix() + retCode.ToString() + Strings.ReceiveSensorDataRetryLogSuffix());
+                                Logger.Instance.WriteLog(ErrorLevel.Warning, Strings.ReceiveSensorDataRetryLogPrefix() + retCode.ToString() + Strings.ReceiveSensorDataRetryLogSuffix());
                             }
                         }
                         else
                         {
-                            Logger.Instance.WriteLog(ErrorLevel.Warn, Strings.ReceiveSensorDataWmiFailedLog());
+                            Logger.Instance.WriteLog(ErrorLevel.Warning, Strings.ReceiveSensorDataWmiFailedLog());
                         }
                     }
                 }
@@ -903,13 +903,13 @@ namespace DataCollectionManager
                             {
                                 break;
                             }
-                            Logger.Instance.WriteLog(ErrorLevel.Warn, Strings.EndMarkLogPrefix() + pos.ToString());
+                            Logger.Instance.WriteLog(ErrorLevel.Warning, Strings.EndMarkLogPrefix() + pos.ToString());
                             if (!(pos < size && isTimerTriggeredUpdate))
                             {
                                 break;
                             }
                             Console.WriteLine(Strings.EndMarkConsolePrefix() + pos.ToString());
-                            Logger.Instance.WriteLog(ErrorLevel.Warn, Strings.EndMarkTimerLogPrefix() + pos.ToString());
+                            Logger.Instance.WriteLog(ErrorLevel.Warning, Strings.EndMarkTimerLogPrefix() + pos.ToString());
                             break;
                         }
                         if (headerBytes[0] == 0x00)
@@ -938,7 +938,7 @@ namespace DataCollectionManager
                                 {
                                     pos = pos + len;
 
-                                    if (type == DataType.AccelControl || type == DataType.GyroControl)
+                                    if (type == DataType.PCM_SENSOR || type == DataType.PCM_CHARGER)
                                     {
                                         TimeZoneInfo.ClearCachedData();
                                         var dataCollector = DataCollectorFactory.GetCollector(type);
@@ -946,11 +946,11 @@ namespace DataCollectionManager
                                         {
                                             switch (type)
                                             {
-                                                case DataType.AccelControl:
-                                                    type = DataType.Accel;
+                                                case DataType.PCM_SENSOR:
+                                                    type = DataType.DT_PCM_SENSOR;
                                                     break;
-                                                case DataType.GyroControl:
-                                                    type = DataType.Gyro;
+                                                case DataType.PCM_CHARGER:
+                                                    type = DataType.DT_PCM_CHARGER;
                                                     break;
                                             }
                                         }

@@ -44,7 +44,7 @@ namespace PCMDataCollector
             if (cfg != null)
             {
                 ecSamplingRate = cfg.Config.CollectFrequency;
-                Logger.Instance.WriteLog(ErrorLevel.INFO, Constants.VALUE + ecSamplingRate.ToString());
+                Logger.Instance.WriteLog(ErrorLevel.Info, Constants.VALUE + ecSamplingRate.ToString());
             }
         }
 
@@ -111,7 +111,7 @@ namespace PCMDataCollector
             }
             catch (Exception e)
             {
-                Logger.Instance.WriteLog(ErrorLevel.ERROR, Constants.FAILED_PARSE_BINARY + e.Message);
+                Logger.Instance.WriteLog(ErrorLevel.Error, Constants.FAILED_PARSE_BINARY + e.Message);
             }
         }
 
@@ -169,11 +169,11 @@ namespace PCMDataCollector
 
                     if (lastQuery != null)
                     {
-                        Logger.Instance.WriteLog(ErrorLevel.INFO, Constants.LAST_QUERY_TIME + lastQuery.ToString() + Constants.LOCAL_TIME + minNewLocalTime.ToString() + Constants.LAST_LOCAL_TIME + maxNewLocalTime.ToString());
+                        Logger.Instance.WriteLog(ErrorLevel.Info, Constants.LAST_QUERY_TIME + lastQuery.ToString() + Constants.LOCAL_TIME + minNewLocalTime.ToString() + Constants.LAST_LOCAL_TIME + maxNewLocalTime.ToString());
                     }
                     else
                     {
-                        Logger.Instance.WriteLog(ErrorLevel.INFO, Constants.LAST_QUERY_TIME + minNewLocalTime.ToString() + Constants.LAST_LOCAL_TIME + maxNewLocalTime.ToString());
+                        Logger.Instance.WriteLog(ErrorLevel.Info, Constants.LAST_QUERY_TIME + minNewLocalTime.ToString() + Constants.LAST_LOCAL_TIME + maxNewLocalTime.ToString());
                     }
 
                     if (lastQuery != null && lastQuery < minNewLocalTime)
@@ -181,7 +181,7 @@ namespace PCMDataCollector
                         minNewLocalTime = (DateTime)lastQuery;
                         minNewLocalTime = minNewLocalTime.AddSeconds(1);//Ignore minutes conflicts
                     }
-                    Logger.Instance.WriteLog(ErrorLevel.INFO, Constants.QUERY_TIME + minNewLocalTime.ToString() + Constants.TO + maxNewLocalTime.ToString());
+                    Logger.Instance.WriteLog(ErrorLevel.Info, Constants.QUERY_TIME + minNewLocalTime.ToString() + Constants.TO + maxNewLocalTime.ToString());
                     List<PCMDataClass> modelDataList = pcmSampleDataRepository.QueryTimeRangePcmSampleData(minNewLocalTime, maxNewLocalTime);
                     // Update records for next upload time
                     pcmSampleDataRepository.SetLastQueryTime(maxNewLocalTime);
@@ -199,12 +199,12 @@ namespace PCMDataCollector
                         CollectFrequency = sample.CollectFrequency,
                     }).Cast<IDataElement>().ToList();
 
-                    Logger.Instance.WriteLog(ErrorLevel.INFO, Constants.QUERY_TIME_LIST + queryElements.Count.ToString());
+                    Logger.Instance.WriteLog(ErrorLevel.Info, Constants.QUERY_TIME_LIST + queryElements.Count.ToString());
                 }
             }
             catch (Exception ex)
             {
-                Logger.Instance.WriteLog(ErrorLevel.ERROR, Constants.FAILED_INSERT + ex.Message);
+                Logger.Instance.WriteLog(ErrorLevel.Error, Constants.FAILED_INSERT + ex.Message);
                 return null;
             }
             if (queryElements.Count > QUERY_TIME_RANGE_HOURS)
@@ -246,21 +246,21 @@ namespace PCMDataCollector
         /// Otherwise, return false.</returns>
         public bool ExecuteECStartOperation()
         {
-            Logger.Instance.WriteLog(ErrorLevel.INFO, Constants.VDD_SAMPLING);
+            Logger.Instance.WriteLog(ErrorLevel.Info, Constants.VDD_SAMPLING);
 
             var retStart = this.ExecuteECPM1WriteWMI(PCMConfig.GetSamplingConfig(ecSamplingRate));
             if (!retStart)
             {
-                Logger.Instance.WriteLog(ErrorLevel.ERROR, Constants.STOP_SAMPLING);
+                Logger.Instance.WriteLog(ErrorLevel.Error, Constants.STOP_SAMPLING);
                 return retStart;
             }
 
-            Logger.Instance.WriteLog(ErrorLevel.INFO, Constants.START_TASK);
+            Logger.Instance.WriteLog(ErrorLevel.Info, Constants.START_TASK);
 
             var ret = this.ExecuteECPM1WriteWMI(PCMConfig.GetStartConfig());
             if (!ret)
             {
-                Logger.Instance.WriteLog(ErrorLevel.ERROR, Constants.START_TASK_FAILED);
+                Logger.Instance.WriteLog(ErrorLevel.Error, Constants.START_TASK_FAILED);
                 return ret;
             }
             isStarted = true;
@@ -275,7 +275,7 @@ namespace PCMDataCollector
         public bool ExecuteECStopOperation()
         {
             isStarted = false;
-            Logger.Instance.WriteLog(ErrorLevel.INFO, Constants.STOP_TASK);
+            Logger.Instance.WriteLog(ErrorLevel.Info, Constants.STOP_TASK);
             return this.ExecuteECPM1WriteWMI(PCMConfig.GetStopConfig());
         }
     }
