@@ -39,6 +39,7 @@ namespace IXVEVO.Displays.DisplayHandler
                 monitorModel.AdditionalValues.Add(CommandID.BacklightHours, GetValueFromVcp(monitorModel.MonitorHandle, CommandID.BacklightHours, vcpCodeGenerator));
                 monitorModel.AdditionalValues.Add(CommandID.Brightness, GetValueFromVcp(monitorModel.MonitorHandle, CommandID.Brightness, vcpCodeGenerator));
                 monitorModel.AdditionalValues.Add(CommandID.InputSource, GetValueFromVcp(monitorModel.MonitorHandle, CommandID.InputSource, vcpCodeGenerator));
+                brightnessValue = monitorModel.AdditionalValues[CommandID.Brightness] as int? ?? 0;
                 monitorModel.AdditionalValues.Add(CommandID.PowerConceptionValue, GetPowerConceptionValue(monitorModel));
 
                 if (monitorModel.IsLegacy)
