@@ -414,5 +414,54 @@ namespace DalveMex
             LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraEnableACS : Exit!\n", LanletraSensorSupportFunc.fptrLog);
             return (uint)rc;
         }
+        public unsafe static uint LanletraDisableACS(void* pInArg)
+        {
+            ASL_ARG_IN* spASL_ARGS_IN = (ASL_ARG_IN*)pInArg;
+            ASL_STATUS rc = ASL_STATUS.eSTATUS_SUCCESS;
+            LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraDisableACS: Entry!\n", LanletraSensorSupportFunc.fptrLog);
+            LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraDisableACS: SensorSubIdx: " + spASL_ARGS_IN->uiSensorSubIdx + "\n", 
+                                                    LanletraSensorSupportFunc.fptrLog);
+            try
+            {
+                if (spASL_ARGS_IN->uiSensorSubIdx == (uint)ASL_SensorACSidx.DEVICE_ACS_DEFAULT)
+                {
+                    if (LanletraSensorACS.clDefaultACS != null)
+                    {
+                        LanletraSensorACS.clDefaultACS.ReadingChanged -= LanletraSensorACS.OnDefaultACSReadingChanged;
+                        LanletraSensorACS.clDefaultACS.ReportInterval = 0;
+                    }
+                    LanletraSensorACS.watcherDefaultACS.Added -= LanletraSensorACS.OnDefaultACSAdded;
+                    LanletraSensorACS.watcherDefaultACS.Stopped -= LanletraSensorACS.OnDefaultACSStopped;
+                    LanletraSensorACS.watcherDefaultACS.Stop();
+                    LanletraSensorACS.clDefaultACS = null;
+                }
+                else if (spASL_ARGS_IN->uiSensorSubIdx == (uint)ASL_SensorACSidx.DEVICE_ACS_CUSTOM)
+                {
+                    if (LanletraSensorACS.clCustomACS != null)
+                    {
+                        LanletraSensorACS.clCustomACS.ReadingChanged -= LanletraSensorACS.OnCustomACSReadingChanged;
+                        LanletraSensorACS.clCustomACS.ReportInterval = 0;
+                    }
+                    LanletraSensorACS.watcherCustomACS.Added -= LanletraSensorACS.OnCustomACSAdded;
+                    LanletraSensorACS.watcherCustomACS.Stopped -= LanletraSensorACS.OnCustomACSStopped;
+                    LanletraSensorACS.watcherCustomACS.Stop();
+                    LanletraSensorACS.clCustomACS = null;
+                }
+                else
+                {
+                    LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraDisableACS: SensorSubIdx Not supported\n",
+                                                            LanletraSensorSupportFunc.fptrLog);
+                    rc = ASL_STATUS.eSTATUS_FAILURE;
+                }
+            }
+            catch (Exception ex)
+            {
+                LanletraSensorSupportFunc.LanletraLogDebugMessage("Exception in LanletraDisableACS : " + ex + "\n", 
+                                                        LanletraSensorSupportFunc.fptrLog);
+                rc = ASL_STATUS.eSTATUS_FAILURE;
+            }
+            LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraDisableACS : Exit!\n", LanletraSensorSupportFunc.fptrLog);
+            return (uint)rc;
+        }
     }
 }

@@ -146,5 +146,42 @@ namespace DalveMex
             return (uint)retStatus;
         }
 
+        unsafe public static uint LanletraDisableGyro(void* pInArg)
+        {
+            ASL_ARG_IN* InArg = (ASL_ARG_IN*)pInArg;
+            ASL_STATUS retStatus = ASL_STATUS.eSTATUS_SUCCESS;
+            LanletraLogDebugMessage("LanletraDisableGyro: Entry!\n", fptrLog);
+            LanletraLogDebugMessage("LanletraDisableGyro: SensorSubIdx: " + InArg->uiSensorSubIdx + "\n", fptrLog);
+
+            try
+            {
+                if (InArg->uiSensorSubIdx == 0) // DEFAULT GYRO
+                {
+                    if (clDefaultGyro != null)
+                    {
+                        clDefaultGyro.ReadingChanged -= OnDefaultGyroReadingChanged;
+                        clDefaultGyro.ReportInterval = 0;
+                    }
+                    watcherDefaultGyro.Added -= OnDefaultGyroAdded;
+                    watcherDefaultGyro.Stopped -= OnDefaultGyroStopped;
+                    watcherDefaultGyro.Stop();
+                    clDefaultGyro = null;
+                }
+                else
+                {
+                    LanletraLogDebugMessage("LanletraDisableGyro: SensorSubIdx Not supported\n", fptrLog);
+                    retStatus = ASL_STATUS.eSTATUS_FAILURE;
+                }
+            }
+            catch (Exception e)
+            {
+                LanletraLogDebugMessage("Exception in LanletraDisableGyro : " + e + "\n", fptrLog);
+                retStatus = ASL_STATUS.eSTATUS_FAILURE;
+            }
+
+            LanletraLogDebugMessage("LanletraDisableGyro : Exit!\n", fptrLog);
+            return (uint)retStatus;
+        }
+
     }
 }

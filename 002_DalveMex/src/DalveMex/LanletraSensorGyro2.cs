@@ -166,5 +166,42 @@ namespace DalveMex
             LanletraLogDebugMessage("LanletraEnableGyro2 : Exit!\n", fptrLog);
             return (uint)retStatus;
         }
+
+        unsafe public static uint LanletraDisableGyro2(void* pInArg)
+        {
+            ASL_ARG_IN* InArg = (ASL_ARG_IN*)pInArg;
+            ASL_STATUS retStatus = ASL_STATUS.eSTATUS_SUCCESS;
+            LanletraLogDebugMessage("LanletraDisableGyro2: Entry!\n", fptrLog);
+            LanletraLogDebugMessage("LanletraDisableGyro2: SensorSubIdx: " + InArg->uiSensorSubIdx + "\n", fptrLog);
+
+            try
+            {
+                if (InArg->uiSensorSubIdx == 0) // DEFAULT CUSTOM GYRO 2
+                {
+                    if (clCustomDefaultGyro2 != null)
+                    {
+                        clCustomDefaultGyro2.ReadingChanged -= OnCustomDefaultGyro2ReadingChanged;
+                        clCustomDefaultGyro2.ReportInterval = 0;
+                    }
+                    watcherCustomDefaultGyro2.Added -= OnCustomDefaultGyro2Added;
+                    watcherCustomDefaultGyro2.Stopped -= OnCustomDefaultGyro2Stopped;
+                    watcherCustomDefaultGyro2.Stop();
+                    clCustomDefaultGyro2 = null;
+                }
+                else
+                {
+                    LanletraLogDebugMessage("LanletraDisableGyro2: SensorSubIdx Not supported\n", fptrLog);
+                    retStatus = ASL_STATUS.eSTATUS_FAILURE;
+                }
+            }
+            catch (Exception e)
+            {
+                LanletraLogDebugMessage("Exception in LanletraDisableGyro2 : " + e + "\n", fptrLog);
+                retStatus = ASL_STATUS.eSTATUS_FAILURE;
+            }
+
+            LanletraLogDebugMessage("LanletraDisableGyro2 : Exit!\n", fptrLog);
+            return (uint)retStatus;
+        }
     }
 }

@@ -456,5 +456,79 @@ namespace DalveMex
             LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraEnableMag : Exit!\n",LanletraSensorSupportFunc.fptrLog);
             return (uint)status;
         }
+
+        unsafe public static uint LanletraDisableMag(void* pInArg)
+        {
+            ASL_ARG_IN* stArgIn = (ASL_ARG_IN*)pInArg;
+            ASL_STATUS status = ASL_STATUS.eSTATUS_SUCCESS;
+            LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraDisableMag: Entry!\n",LanletraSensorSupportFunc.fptrLog);
+            LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraDisableMag: SensorSubIdx: " + stArgIn->uiSensorSubIdx.ToString() + "\n", LanletraSensorSupportFunc.fptrLog);
+            try
+            {
+                /*Disable Default Mag Device*/
+                if (MAG_SUB_IDX.MAG_DEFAULT_SENSOR_IDX == ((MAG_SUB_IDX)stArgIn->uiSensorSubIdx))
+                {
+                    if (clDefaultMag != null)
+                    {
+                        clDefaultMag.ReadingChanged -= OnDefaultMagReadingChanged;
+                        clDefaultMag.ReportInterval = 0;
+                    }
+                    watcherDefaultMag.Added -= OnDefaultMagAdded;
+                    watcherDefaultMag.Stopped -= OnDefaultMagStopped;
+                    watcherDefaultMag.Stop();
+                    clDefaultMag = null;
+                }
+                /*Disable MagRotVector Mag Device*/
+                else if (MAG_SUB_IDX.MAG_ROT_VECTOR_IDX == ((MAG_SUB_IDX)stArgIn->uiSensorSubIdx))
+                {
+                    if (clRotVectorMag != null)
+                    {
+                        clRotVectorMag.ReadingChanged -= OnRotVectorMagReadingChanged;
+                        clRotVectorMag.ReportInterval = 0;
+                    }
+                    watcherRotVectorMag.Added -= OnRotVectorMagAdded;
+                    watcherRotVectorMag.Stopped -= OnRotVectorMagStopped;
+                    watcherRotVectorMag.Stop();
+                    clRotVectorMag = null;
+                }
+                /* Disable MagRawCustom Mag Device*/
+                else if (MAG_SUB_IDX.MAG_RAW_CUSTOM_IDX == ((MAG_SUB_IDX)stArgIn->uiSensorSubIdx))
+                {
+                    if (clRawCustomMag != null)
+                    {
+                        clRawCustomMag.ReadingChanged -= OnRawCustomMagReadingChanged;
+                        clRawCustomMag.ReportInterval = 0;
+                    }
+                    watcherRawCustomMag.Added -= OnRawCustomMagAdded;
+                    watcherRawCustomMag.Stopped -= OnRawCustomMagStopped;
+                    watcherRawCustomMag.Stop();
+                    clRawCustomMag = null;
+                }
+                /*Disable Compass Mag Device*/
+                else if (MAG_SUB_IDX.MAG_COMPASS_IDX == ((MAG_SUB_IDX)stArgIn->uiSensorSubIdx))
+                {
+                    if (clCompassMag != null)
+                    {
+                        clCompassMag.ReadingChanged -= OnCompassMagReadingChanged;
+                        clCompassMag.ReportInterval = 0;
+                    }
+                    watcherCompassMag.Added -= OnCompassMagAdded;
+                    watcherCompassMag.Stopped -= OnCompassMagStopped;
+                    watcherCompassMag.Stop();
+                    clCompassMag = null;
+                }
+                /* SensorSubIdx not supported */
+                else {
+                    LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraDisableMag: SensorSubIdx Not supported\n",LanletraSensorSupportFunc.fptrLog);
+                    status = ASL_STATUS.eSTATUS_FAILURE;
+                }
+            }
+            catch(Exception ex) {
+                LanletraSensorSupportFunc.LanletraLogDebugMessage("Exception in LanletraDisableMag : " + ex + "\n",LanletraSensorSupportFunc.fptrLog);
+                status = ASL_STATUS.eSTATUS_FAILURE;
+            }
+            LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraDisableMag : Exit!\n",LanletraSensorSupportFunc.fptrLog);
+            return (uint)status;
+        }
     }
 }

@@ -405,5 +405,72 @@ namespace DalveMex
             LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraEnableAccel : Exit!\n", LanletraSensorSupportFunc.fptrLog);
             return (uint)status;
         }
+
+        unsafe public static uint LanletraDisableAccel(void* pInArg)
+        {
+            LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraDisableAccel: Entry!\n", LanletraSensorSupportFunc.fptrLog);
+
+            ASL_ARG_IN* pRefArg_In = (ASL_ARG_IN*)pInArg;
+            ASL_STATUS status = ASL_STATUS.eSTATUS_SUCCESS;
+            LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraDisableAccel: SensorSubIdx: " + pRefArg_In->uiSensorSubIdx + "\n", LanletraSensorSupportFunc.fptrLog);
+
+            try
+            {
+                switch ((ASL_SENSOR_ACCEL_IDX)(pRefArg_In->uiSensorSubIdx))
+                {
+                    case ASL_SENSOR_ACCEL_IDX.eATTR_SENSOR_TYPE_ACCEL_DEFAULT:
+                        {
+                            if (clDefaultAccel != null)
+                            {
+                                clDefaultAccel.ReadingChanged -= OnDefaultAccelReadingChanged;
+                                clDefaultAccel.ReportInterval = 0;
+                            }
+                            watcherDefaultAccel.Added -= OnDefaultAccelAdded;
+                            watcherDefaultAccel.Stopped -= OnDefaultAccelStopped;
+                            watcherDefaultAccel.Stop();
+                            clDefaultAccel = null;
+                            break;
+                        }
+                    case ASL_SENSOR_ACCEL_IDX.eATTR_SENSOR_TYPE_ACCEL_SIMPLE_ORIENTATION:
+                        {
+                            if (clSimpleOrientationAccel != null)
+                            {
+                                clSimpleOrientationAccel.OrientationChanged -= OnSimpleOrientationAccelReadingChanged;
+                            }
+                            watcherSimpleOrientationAccel.Added -= OnSimpleOrientationAccelAdded;
+                            watcherSimpleOrientationAccel.Stopped -= OnSimpleOrientationAccelStopped;
+                            watcherSimpleOrientationAccel.Stop();
+                            clSimpleOrientationAccel = null;
+                            break;
+                        }
+                    case ASL_SENSOR_ACCEL_IDX.eATTR_SENSOR_TYPE_ACCEL_RAW:
+                        {
+                            if (clRawCustomAccel != null)
+                            {
+                                clRawCustomAccel.ReadingChanged -= OnRawCustomAccelReadingChanged;
+                                clRawCustomAccel.ReportInterval = 0;
+                            }
+                            watcherRawCustomAccel.Added -= OnRawCustomAccelAdded;
+                            watcherRawCustomAccel.Stopped -= OnRawCustomAccelStopped;
+                            watcherRawCustomAccel.Stop();
+                            clRawCustomAccel = null;
+                            break;
+                        }
+                    default:
+                        {
+                            LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraDisableAccel: SensorSubIdx Not supported\n", LanletraSensorSupportFunc.fptrLog);
+                            status = ASL_STATUS.eSTATUS_FAILURE;
+                            break;
+                        }
+                }
+            }
+            catch (Exception e)
+            {
+                LanletraSensorSupportFunc.LanletraLogDebugMessage("Exception in LanletraDisableAccel : " + e + "\n", LanletraSensorSupportFunc.fptrLog);
+                status = ASL_STATUS.eSTATUS_FAILURE;
+            }
+            LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraDisableAccel : Exit!\n", LanletraSensorSupportFunc.fptrLog);
+            return (uint)status;
+        }
     }
 }

@@ -204,7 +204,7 @@ internal class LanletraSensorVirtualCustom
                 outVirtualCustomData.uiVirtualCustom_IsHumanPresent = iIsHumanPresent;
                 outVirtualCustomData.fVirtualCustom_Lux = fLux;
 
-                argIn.uiSensorIdx = (uint)ASL_SENSOR_INDEX.ASL_SENSOR_VIRTUAL;
+                argIn.uiSensorIdx = (uint)ASL_SENSOR_INDEX.eSENSOR_INDEX_VIRTUAL_CUSTOM;
                 argIn.uiSensorSubIdx = (uint)ASL_SENSOR_VIRTUAL_SUBINDEX.ASL_SENSOR_VIRTUAL_CUSTOM;
                 argOut.uiBufferData = &outVirtualCustomData;
                 argOut.uiLength = (uint)sizeof(ASL_VirtualCustomData);
@@ -305,6 +305,61 @@ internal class LanletraSensorVirtualCustom
 
         LanletraSensorSupportFunc.LanletraLogDebugMessage(
             "LanletraEnableVirtualCustom : Exit!\n",
+            LanletraSensorSupportFunc.fptrLog
+        );
+
+        return (uint)ret;
+    }
+
+    public unsafe static uint LanletraDisableVirtualCustom(void* pInArg)
+    {
+        var inData = (ASL_ARG_IN*)pInArg;
+        var ret = ASL_STATUS.eSTATUS_SUCCESS;
+
+        LanletraSensorSupportFunc.LanletraLogDebugMessage(
+            "LanletraDisableVirtualCustom: Entry!\n",
+            LanletraSensorSupportFunc.fptrLog
+        );
+
+        LanletraSensorSupportFunc.LanletraLogDebugMessage(
+            "LanletraDisableVirtualCustom: SensorSubIdx: " + (*inData).uiSensorSubIdx + "\n",
+            LanletraSensorSupportFunc.fptrLog
+        );
+
+        try
+        {
+            if ((uint)ASL_SENSOR_VIRTUAL_SUBINDEX.ASL_SENSOR_VIRTUAL_CUSTOM == (*inData).uiSensorSubIdx)
+            {
+                if (clVirtualCustom != null)
+                {
+                    clVirtualCustom.ReadingChanged -= OnVirtualCustomSensorReadingChanged;
+                    clVirtualCustom.ReportInterval = 0;
+                }
+                watcherVirtualCustom.Added -= OnVirtualCustomSensorAdded;
+                watcherVirtualCustom.Stopped -= OnVirtualCustomSensorStopped;
+                watcherVirtualCustom.Stop();
+                clVirtualCustom = null;
+            }
+            else
+            {
+                LanletraSensorSupportFunc.LanletraLogDebugMessage(
+                    "LanletraDisableVirtualCustom: SensorSubIdx Not supported\n",
+                    LanletraSensorSupportFunc.fptrLog
+                );
+                ret = ASL_STATUS.eSTATUS_FAILURE;
+            }
+        }
+        catch (Exception ex)
+        {
+            LanletraSensorSupportFunc.LanletraLogDebugMessage(
+                "Exception in LanletraDisableVirtualCustom : " + ex?.ToString() + "\n",
+                LanletraSensorSupportFunc.fptrLog
+            );
+            ret = ASL_STATUS.eSTATUS_FAILURE;
+        }
+
+        LanletraSensorSupportFunc.LanletraLogDebugMessage(
+            "LanletraDisableVirtualCustom : Exit!\n",
             LanletraSensorSupportFunc.fptrLog
         );
 

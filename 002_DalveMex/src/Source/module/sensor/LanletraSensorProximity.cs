@@ -1,6 +1,7 @@
 namespace DalveMex
 {
     using System;
+    using System.Collections.Generic;
     using Windows.Devices.Enumeration;
     using Windows.Devices.Sensors;
     using Windows.Devices.Sensors.Custom;
@@ -101,6 +102,69 @@ namespace DalveMex
                 LanletraSensorSupportFunc.LanletraLogDebugMessage("Exception in OnDefaultPRXSensorAdded\n", LanletraSensorSupportFunc.fptrLog);
             }
             LanletraSensorSupportFunc.LanletraLogDebugMessage("OnDefaultPRXSensorAdded : Exit!\n", LanletraSensorSupportFunc.fptrLog);
+        }
+
+        unsafe private static void OnDefaultPRXReadingChanged(ProximitySensor sender, ProximitySensorReadingChangedEventArgs prxData)
+        {
+            LanletraSensorSupportFunc.LanletraLogDebugMessage("OnDefaultPRXReadingChanged : Entry!\n", LanletraSensorSupportFunc.fptrLog);
+
+            System.Threading.Monitor.Enter(syncLock);
+            try
+            {
+                ASL_ARG_OUT stOutArg = new ASL_ARG_OUT();
+                ASL_ARG_IN stInArg = new ASL_ARG_IN();
+
+                ASL_PRXDefaultData stPRXOutputdata = new ASL_PRXDefaultData();
+
+                if (clDefaultPRX != null)
+                {
+                    sPRXDefaultInfo.uiPRX_Default_Detect   = prxData.Reading.IsDetected ? 1u : 0u;
+                    sPRXDefaultInfo.uiPRX_Default_Distance = prxData.Reading.DistanceInMillimeters ?? 0;
+
+                    /* Persons in front of the device, from its properties: single face keys, or multi face keys (one value per person) when it detects more than one person */
+                    List<string> lstKeys = new List<string>(pKey_SingleFace);
+                    lstKeys.AddRange(pKey_MultiFace);
+                    lstKeys.Add(devKey_DetectablePersonCount);
+                    IReadOnlyDictionary<string, object> devProperties = DeviceInformation.CreateFromIdAsync(sender.DeviceId, lstKeys).GetAwaiter().GetResult().Properties;
+                    bool bMultiFace = Convert.ToUInt32(devProperties[devKey_DetectablePersonCount]) > 1;
+                    string[] pKey_Face = bMultiFace ? pKey_MultiFace : pKey_SingleFace;
+                    object FaceValue(int iKey, int iPerson) => bMultiFace ? ((Array)devProperties[pKey_Face[iKey]]).GetValue(iPerson) : devProperties[pKey_Face[iKey]];
+
+                    sPRXDefaultInfo.sPRX_Default_FaceInfo = new ASL_PRXDefaultFaceInfo();
+                    sPRXDefaultInfo.sPRX_Default_FaceInfo.uiPRX_Default_FaceInfo_DetectedPersonsCount = Convert.ToUInt32(devProperties[pKey_Face[0]]);
+                    for (int i = 0; i < sPRXDefaultInfo.sPRX_Default_FaceInfo.uiPRX_Default_FaceInfo_DetectedPersonsCount && i < 5; i++)
+                    {
+                        sPRXDefaultInfo.sPRX_Default_FaceInfo.uiPRX_Default_FaceInfo_PersonId[i]    = Convert.ToUInt32(FaceValue(1, i));
+                        sPRXDefaultInfo.sPRX_Default_FaceInfo.uiPRX_Default_FaceInfo_Distance[i]    = Convert.ToUInt32(FaceValue(2, i));
+                        sPRXDefaultInfo.sPRX_Default_FaceInfo.uiPRX_Default_FaceInfo_AttenDetect[i] = Convert.ToUInt32(FaceValue(3, i));
+                        sPRXDefaultInfo.sPRX_Default_FaceInfo.fPRX_Default_FaceInfo_HeadRoll[i]     = Convert.ToSingle(FaceValue(4, i));
+                        sPRXDefaultInfo.sPRX_Default_FaceInfo.fPRX_Default_FaceInfo_HeadYaw[i]      = Convert.ToSingle(FaceValue(5, i));
+                        sPRXDefaultInfo.sPRX_Default_FaceInfo.fPRX_Default_FaceInfo_HeadPitch[i]    = Convert.ToSingle(FaceValue(6, i));
+                        sPRXDefaultInfo.sPRX_Default_FaceInfo.fPRX_Default_FaceInfo_HeadAzimuth[i]  = Convert.ToSingle(FaceValue(7, i));
+                        sPRXDefaultInfo.sPRX_Default_FaceInfo.fPRX_Default_FaceInfo_HeadAltitude[i] = Convert.ToSingle(FaceValue(8, i));
+                    }
+                    /* Attention of the first person */
+                    sPRXDefaultInfo.uiPRX_Default_AttnDetect = sPRXDefaultInfo.sPRX_Default_FaceInfo.uiPRX_Default_FaceInfo_AttenDetect[0];
+
+                    stPRXOutputdata = sPRXDefaultInfo;
+
+                    stInArg.uiSensorIdx = (uint)ASL_INT_SENSOR_IDX.ASL_INT_PRX;
+                    stInArg.uiSensorSubIdx = (uint)ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_DEFAULT;
+                    stOutArg.uiBufferData = &stPRXOutputdata;
+                    stOutArg.uiLength = (uint)sizeof(ASL_PRXDefaultData);
+                    LanletraSensorSupportFunc.cbFunOnEvent(&stInArg, &stOutArg);
+                    LanletraSensorSupportFunc.LanletraLogDebugMessage("OnDefaultPRXReadingChanged : Callback Done.\n", LanletraSensorSupportFunc.fptrLog);
+                }
+            }
+            catch (Exception ex)
+            {
+                LanletraSensorSupportFunc.LanletraLogDebugMessage("OnDefaultPRXReadingChanged : Exception - " + ex + "\n", LanletraSensorSupportFunc.fptrLog);
+            }
+            finally
+            {
+                LanletraSensorSupportFunc.LanletraLogDebugMessage("OnDefaultPRXReadingChanged : Exit!\n", LanletraSensorSupportFunc.fptrLog);
+                System.Threading.Monitor.Exit(syncLock);
+            }
         }
 
         public static void OnCustomDefaultPRXStopped(DeviceWatcher watcher, object prxCustomSensorDeviceObj)
@@ -274,6 +338,58 @@ namespace DalveMex
                 LanletraSensorSupportFunc.LanletraLogDebugMessage("OnCustomRecorderPRXAdded: Exception\n", LanletraSensorSupportFunc.fptrLog);
             }
             LanletraSensorSupportFunc.LanletraLogDebugMessage("OnCustomRecorderPRXAdded : Exit!\n", LanletraSensorSupportFunc.fptrLog);
+        }
+
+        unsafe private static void OnCustomRecorderPRXReadingChanged(CustomSensor sender, CustomSensorReadingChangedEventArgs prxData)
+        {
+            LanletraSensorSupportFunc.LanletraLogDebugMessage("OnCustomRecorderPRXReadingChanged : Entry!\n", LanletraSensorSupportFunc.fptrLog);
+
+            System.Threading.Monitor.Enter(syncLock);
+            try
+            {
+                ASL_ARG_OUT stOutArg = new ASL_ARG_OUT();
+                ASL_ARG_IN stInArg = new ASL_ARG_IN();
+
+                ASL_PRXRecorderData stPRXOutputdata = new ASL_PRXRecorderData();
+
+                if (clCustomRecorderPRX != null)
+                {
+                    CustomSensorReading reading = sender.GetCurrentReading();
+                    /*0*/
+                    sPRXRecorderData.uiPRX_Rec_Counter     = Convert.ToUInt32(reading.Properties[LanletraSensorSupportFunc.CustomKey[0]]);
+                    /*1*/
+                    sPRXRecorderData.uiPRX_Rec_Reserved    = Convert.ToUInt32(reading.Properties[LanletraSensorSupportFunc.CustomKey[1]]);
+                    /*2*/
+                    sPRXRecorderData.uiPRX_Rec_RecDataSize = Convert.ToUInt32(reading.Properties[LanletraSensorSupportFunc.CustomKey[2]]);
+                    /*3*/
+                    sPRXRecorderData.uiPRX_Rec_HwInfoLow   = Convert.ToUInt64(reading.Properties[LanletraSensorSupportFunc.CustomKey[3]]);
+                    /*4*/
+                    sPRXRecorderData.uiPRX_Rec_HwInfoHigh  = Convert.ToUInt64(reading.Properties[LanletraSensorSupportFunc.CustomKey[4]]);
+                    /*5,...: RecDataSize recorded values*/
+                    for (int i = 0; i < sPRXRecorderData.uiPRX_Rec_RecDataSize && i < 129; i++)
+                    {
+                        sPRXRecorderData.uiPRX_Rec_RecData[i] = Convert.ToUInt64(reading.Properties[LanletraSensorSupportFunc.CustomKey[5 + i]]);
+                    }
+
+                    stPRXOutputdata = sPRXRecorderData;
+
+                    stInArg.uiSensorIdx = (uint)ASL_INT_SENSOR_IDX.ASL_INT_PRX;
+                    stInArg.uiSensorSubIdx = (uint)ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_RECORDER;
+                    stOutArg.uiBufferData = &stPRXOutputdata;
+                    stOutArg.uiLength = (uint)sizeof(ASL_PRXRecorderData);
+                    LanletraSensorSupportFunc.cbFunOnEvent(&stInArg, &stOutArg);
+                    LanletraSensorSupportFunc.LanletraLogDebugMessage("OnCustomRecorderPRXReadingChanged : Callback Done.\n", LanletraSensorSupportFunc.fptrLog);
+                }
+            }
+            catch (Exception ex)
+            {
+                LanletraSensorSupportFunc.LanletraLogDebugMessage("OnCustomRecorderPRXReadingChanged : Exception\n", LanletraSensorSupportFunc.fptrLog);
+            }
+            finally
+            {
+                LanletraSensorSupportFunc.LanletraLogDebugMessage("OnCustomRecorderPRXReadingChanged : Exit!\n", LanletraSensorSupportFunc.fptrLog);
+                System.Threading.Monitor.Exit(syncLock);
+            }
         }
 
         public static void OnCustomFaceInfoPRXStopped(DeviceWatcher watcher, object prxFaceInfoSensorDeviceObj)
@@ -778,6 +894,91 @@ namespace DalveMex
                 enStatus = ASL_STATUS.eSTATUS_FAILURE;
             }
             LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraEnablePRX : Exit!\n", LanletraSensorSupportFunc.fptrLog);
+
+            return (uint)enStatus;
+        }
+
+        unsafe public static uint LanletraDisablePRX(void* pInArg)
+        {
+            ASL_ARG_IN* pMtStInArg = (ASL_ARG_IN*)pInArg;
+            ASL_STATUS enStatus = ASL_STATUS.eSTATUS_SUCCESS;
+
+            LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraDisablePRX : Entry!\n", LanletraSensorSupportFunc.fptrLog);
+            LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraDisablePRX: SensorSubIdx: " + pMtStInArg->uiSensorSubIdx.ToString() + "\n", LanletraSensorSupportFunc.fptrLog);
+
+            try
+            {
+                if (pMtStInArg->uiSensorSubIdx == (uint)ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_DEFAULT)
+                {
+                    if (clDefaultPRX != null)
+                    {
+                        clDefaultPRX.ReadingChanged -= OnDefaultPRXReadingChanged;
+                    }
+                    watcherDefaultPRX.Added -= OnDefaultPRXSensorAdded;
+                    watcherDefaultPRX.Stopped -= OnDefaultPRXStopped;
+                    watcherDefaultPRX.Stop();
+                    clDefaultPRX = null;
+                }
+                else if (1 == pMtStInArg->uiSensorSubIdx)
+                {
+                    if (clCustomDefaultPRX != null)
+                    {
+                        clCustomDefaultPRX.ReadingChanged -= OnCustomDefaultPRXReadingChanged;
+                        clCustomDefaultPRX.ReportInterval = 0;
+                    }
+                    watcherCustomDefaultPRX.Added -= OnCustomDefaultPRXAdded;
+                    watcherCustomDefaultPRX.Stopped -= OnCustomDefaultPRXStopped;
+                    watcherCustomDefaultPRX.Stop();
+                    clCustomDefaultPRX = null;
+                }
+                else if (2 == pMtStInArg->uiSensorSubIdx)
+                {
+                    if (clCustomRecorderPRX != null)
+                    {
+                        clCustomRecorderPRX.ReadingChanged -= OnCustomRecorderPRXReadingChanged;
+                        clCustomRecorderPRX.ReportInterval = 0;
+                    }
+                    watcherCustomRecorderPRX.Added -= OnCustomRecorderPRXAdded;
+                    watcherCustomRecorderPRX.Stopped -= OnCustomRecorderPRXStopped;
+                    watcherCustomRecorderPRX.Stop();
+                    clCustomRecorderPRX = null;
+                }
+                else if (3 == pMtStInArg->uiSensorSubIdx)
+                {
+                    if (clCustomFaceInfoPRX != null)
+                    {
+                        clCustomFaceInfoPRX.ReadingChanged -= OnCustomFaceInfoPRXReadingChanged;
+                        clCustomFaceInfoPRX.ReportInterval = 0;
+                    }
+                    watcherCustomFaceInfoPRX.Added -= OnCustomFaceInfoPRXAdded;
+                    watcherCustomFaceInfoPRX.Stopped -= OnCustomFaceInfoPRXStopped;
+                    watcherCustomFaceInfoPRX.Stop();
+                    clCustomFaceInfoPRX = null;
+                }
+                else if (4 == pMtStInArg->uiSensorSubIdx)
+                {
+                    if (clCustomGesturePosturePRX != null)
+                    {
+                        clCustomGesturePosturePRX.ReadingChanged -= OnCustomGesturePosturePRXReadingChanged;
+                        clCustomGesturePosturePRX.ReportInterval = 0;
+                    }
+                    watcherCustomGesturePosturePRX.Added -= OnCustomGesturePosturePRXAdded;
+                    watcherCustomGesturePosturePRX.Stopped -= OnCustomGesturePosturePRXStopped;
+                    watcherCustomGesturePosturePRX.Stop();
+                    clCustomGesturePosturePRX = null;
+                }
+                else
+                {
+                    LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraDisablePRX: SensorSubIdx Not supported\n", LanletraSensorSupportFunc.fptrLog);
+                    enStatus = ASL_STATUS.eSTATUS_FAILURE;
+                }
+            }
+            catch (Exception ex)
+            {
+                LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraDisablePRX: Exception\n", LanletraSensorSupportFunc.fptrLog);
+                enStatus = ASL_STATUS.eSTATUS_FAILURE;
+            }
+            LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraDisablePRX : Exit!\n", LanletraSensorSupportFunc.fptrLog);
 
             return (uint)enStatus;
         }

@@ -4,8 +4,6 @@ using Windows;
 using Windows.Devices.Enumeration;
 using Windows.Devices.Sensors;
 using Windows.Devices.Sensors.Custom;
-using Windows.Storage.Streams;
-using Windows.System.Threading;
 using Windows.Foundation;
 
 namespace DalveMex
@@ -240,6 +238,53 @@ namespace DalveMex
             }
 
             LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraEnableSRA : Exit!\n", LanletraSensorSupportFunc.fptrLog);
+
+            return ((uint)retStatus);
+        }
+
+        /**
+          * \fn  public static unsafe uint LanletraDisableSRA(void* pInArg)
+          *
+          * \brief   Disable SRA Vendor defined sensor
+          */
+
+        public static unsafe uint LanletraDisableSRA(void* pInArg)
+        {
+            ASL_ARG_IN* pIN = null;
+            pIN = (ASL_ARG_IN*)pInArg;
+
+            ASL_STATUS retStatus = ASL_STATUS.eSTATUS_SUCCESS;
+
+            LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraDisableSRA: Entry!\n", LanletraSensorSupportFunc.fptrLog);
+            LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraDisableSRA: SensorSubIdx: " + pIN->uiSensorSubIdx + "\n", LanletraSensorSupportFunc.fptrLog);
+
+            try
+            {
+                if (pIN->uiSensorSubIdx == 0)
+                {
+                    if (LanletraSensorSRA.clDefaultSRA != null)
+                    {
+                        LanletraSensorSRA.clDefaultSRA.ReadingChanged -= (OnDefaultSRAReadingChanged);
+                        LanletraSensorSRA.clDefaultSRA.ReportInterval = 0;
+                    }
+                    watcherDefaultSRA.Added -= (OnDefaultSRAAdded);
+                    watcherDefaultSRA.Stopped -= (OnDefaultSRAStopped);
+                    watcherDefaultSRA.Stop();
+                    LanletraSensorSRA.clDefaultSRA = null;
+                }
+                else
+                {
+                    LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraDisableSRA: SensorSubIdx Not supported\n", LanletraSensorSupportFunc.fptrLog);
+                    retStatus = ASL_STATUS.eSTATUS_FAILURE;
+                }
+            }
+            catch (Exception e)
+            {
+                LanletraSensorSupportFunc.LanletraLogDebugMessage("Exception in LanletraDisableSRA : " + e + "\n", LanletraSensorSupportFunc.fptrLog);
+                retStatus = ASL_STATUS.eSTATUS_FAILURE;
+            }
+
+            LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraDisableSRA : Exit!\n", LanletraSensorSupportFunc.fptrLog);
 
             return ((uint)retStatus);
         }

@@ -19,6 +19,9 @@ namespace DalveMex
         public unsafe static ASL_ADDITIONAL_INFO* psAdditionalData = null;
         public static FileStream fptrLog = null;
         public static CBOnEvent cbFunOnEvent = null;
+        /* Report interval (ms) of the default and the custom ACS sensor */
+        public static uint uiACSDefaultReportInterval = 16;
+        public static uint uiACSCustomReportInterval = 16;
 
         public static string CustomKey_Mp2Timestamp = "{9ae94b4a-5ee7-4b16-81bd-0d6d44fb3f45} 0";
         public static string[] CustomKey = new string[]{ 
@@ -104,6 +107,17 @@ namespace DalveMex
                 fp.Write(dataToWrite, 0, dataToWrite.Length);
             }
             Monitor.Exit(syncObj);
+        }
+
+        /* Register the event callback, the log file and the additional information - Dynamic Architecture Support */
+        public unsafe static uint LanletraLibInitialize(CBOnEvent cbOnEvent, FileStream fpLog, ASL_ADDITIONAL_INFO* psAdditionalInfo)
+        {
+            fptrLog = fpLog;
+            LanletraLogDebugMessage("LanletraLibInitialize : Entry!\n", fptrLog);
+            cbFunOnEvent = cbOnEvent;
+            psAdditionalData = psAdditionalInfo;
+            LanletraLogDebugMessage("LanletraLibInitialize : Exit!\n", fptrLog);
+            return (uint)ASL_STATUS.eSTATUS_SUCCESS;
         }
 
         /* Enable or Powers on the Corresponding sensor - Dynamic Architecture Support  */        
@@ -452,6 +466,15 @@ namespace DalveMex
                         uiIsMagEnabled = uiIsMagEnabled ^ (uint)(1 << (int)sInArg.uiSensorSubIdx);
                     }
                 }
+                if ((uiIsMagEnabled & (uint)ASL_SENSORS.SENSOR_INSTANCE_4) != 0)
+                {
+                    sInArg.uiSensorSubIdx = 3;
+                    eStatus = (ASL_STATUS)LanletraSensorMag.LanletraDisableMag(&sInArg);
+                    if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                    {
+                        uiIsMagEnabled = uiIsMagEnabled ^ (uint)(1 << (int)sInArg.uiSensorSubIdx);
+                    }
+                }
             }
             /* Release SRA */
             if (uiIsSRAEnabled != 0)
@@ -540,6 +563,21 @@ namespace DalveMex
                     if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
                     {
                         uiIsProximityEnabled = uiIsProximityEnabled ^ (uint)(1 << (int)sInArg.uiSensorSubIdx);
+                    }
+                }
+            }
+            /* Release Gyroscope-2 */
+            if (uiIsGyro2Enabled != 0)
+            {
+                sInArg.uiSensorIdx = (uint)LANLETRA_SENSOR_STATUS.LANLETRA_GYRO2_SENSOR;
+
+                if ((uiIsGyro2Enabled & (uint)ASL_SENSORS.SENSOR_INSTANCE_1) != 0)
+                {
+                    sInArg.uiSensorSubIdx = 0;
+                    eStatus = (ASL_STATUS)LanletraSensorGyro2.LanletraDisableGyro2(&sInArg);
+                    if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                    {
+                        uiIsGyro2Enabled = uiIsGyro2Enabled ^ (uint)(1 << (int)sInArg.uiSensorSubIdx);
                     }
                 }
             }
