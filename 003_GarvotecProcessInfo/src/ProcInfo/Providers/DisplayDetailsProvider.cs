@@ -99,10 +99,10 @@ namespace TouchpointProcessInfo.Providers
                     displayDetails.InputSource = GetAdditionalValue<string>(additionalValues, IXVEVO.Displays.DisplayHandler.Enumerator.CommandID.InputSource);
                     displayDetails.BacklightHours = GetAdditionalValue<int>(additionalValues, IXVEVO.Displays.DisplayHandler.Enumerator.CommandID.BacklightHours);
                     displayDetails.ColorGamut = GetAdditionalValue<string>(additionalValues, IXVEVO.Displays.DisplayHandler.Enumerator.CommandID.ColorGamut);
-                    displayDetails.ColorPreset = GetAdditionalValue<string>(additionalValues, IXVEVO.Displays.DisplayHandler.Enumerator.CommandID.ColorPreset);
-                    displayDetails.ViewingModes = GetAdditionalValue<string>(additionalValues, IXVEVO.Displays.DisplayHandler.Enumerator.CommandID.ViewingMode);
-                    displayDetails.NonLegacyViewingModes = GetAdditionalValue<string>(additionalValues, IXVEVO.Displays.DisplayHandler.Enumerator.CommandID.NonLegacyViewingMod);
-                    displayDetails.PowerUsage = GetAdditionalValue<string>(additionalValues, IXVEVO.Displays.DisplayHandler.Enumerator.CommandID.PowerUsage);
+                    displayDetails.ColorPreset = GetAdditionalValue<string>(additionalValues, IXVEVO.Displays.DisplayHandler.Enumerator.CommandID.SelectColorPreset);
+                    displayDetails.ViewingModes = GetAdditionalValue<string>(additionalValues, IXVEVO.Displays.DisplayHandler.Enumerator.CommandID.ViewingModes);
+                    displayDetails.NonLegacyViewingModes = GetAdditionalValue<string>(additionalValues, IXVEVO.Displays.DisplayHandler.Enumerator.CommandID.NonLegacyViewingModes);
+                    displayDetails.PowerUsage = GetAdditionalValue<string>(additionalValues, IXVEVO.Displays.DisplayHandler.Enumerator.CommandID.PowerConceptionValue);
                 }
                 catch (Exception ex)
                 {
