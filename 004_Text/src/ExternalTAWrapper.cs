@@ -77,21 +77,21 @@ namespace TelemetryTAWrapper
         {
             if (value == StringTable.GetString2())
             {
-                return DataType.Battery;
+                return DataType.PCM_SENSOR;
             }
             if (value == StringTable.GetString3())
             {
-                return DataType.Core;
+                return DataType.PCM_CHARGER;
             }
             if (value == StringTable.GetString4())
             {
-                return DataType.DDR;
+                return DataType.DT_PCM_SENSOR;
             }
             if (value == StringTable.GetString5())
             {
-                return DataType.SOC;
+                return DataType.DT_PCM_CHARGER;
             }
-            return DataType.None;
+            return DataType.DATA_UNKNOWN;
         }
     }
 
@@ -177,21 +177,21 @@ namespace TelemetryTAWrapper
                 int ret = _collectorManager.StartCollecting();
                 if (ret == 1)
                 {
-                    Logger.Instance.WriteLog(ErrorLevel.INFO, StringTable.GetString12());
+                    Logger.Instance.WriteLog(ErrorLevel.Info, StringTable.GetString12());
                 }
                 else if (ret == -1)
                 {
-                    Logger.Instance.WriteLog(ErrorLevel.ERROR, StringTable.GetString13());
+                    Logger.Instance.WriteLog(ErrorLevel.Error, StringTable.GetString13());
                 }
                 else
                 {
-                    Logger.Instance.WriteLog(ErrorLevel.ERROR, StringTable.GetString14());
+                    Logger.Instance.WriteLog(ErrorLevel.Error, StringTable.GetString14());
                 }
 
                 return ret == 1;
             }
 
-            Logger.Instance.WriteLog(ErrorLevel.INFO, StringTable.GetString15());
+            Logger.Instance.WriteLog(ErrorLevel.Info, StringTable.GetString15());
             return false;
         }
 
@@ -207,16 +207,16 @@ namespace TelemetryTAWrapper
                 bool ret = _collectorManager.StopCollecting();
                 if (ret)
                 {
-                    Logger.Instance.WriteLog(ErrorLevel.INFO, StringTable.GetString16());
+                    Logger.Instance.WriteLog(ErrorLevel.Info, StringTable.GetString16());
                 }
                 else
                 {
-                    Logger.Instance.WriteLog(ErrorLevel.ERROR, StringTable.GetString17());
+                    Logger.Instance.WriteLog(ErrorLevel.Error, StringTable.GetString17());
                 }
 
                 return ret;
             }
-            Logger.Instance.WriteLog(ErrorLevel.INFO, StringTable.GetString15());
+            Logger.Instance.WriteLog(ErrorLevel.Info, StringTable.GetString15());
             return false;
         }
 
@@ -227,13 +227,13 @@ namespace TelemetryTAWrapper
 
         void IAcknowledge.OnComplete(ISender sender)
         {
-            Logger.Instance.WriteLog(ErrorLevel.INFO, StringTable.GetString18() + sender.Name + StringTable.GetString19());
+            Logger.Instance.WriteLog(ErrorLevel.Info, StringTable.GetString18() + sender.Name + StringTable.GetString19());
         }
 
         void IAcknowledge.OnError(ISender sender, Exception ex)
         {
             string error = ex.Message;
-            Logger.Instance.WriteLog(ErrorLevel.ERROR, StringTable.GetString18() + sender.Name + StringTable.GetString20() + error);
+            Logger.Instance.WriteLog(ErrorLevel.Error, StringTable.GetString18() + sender.Name + StringTable.GetString20() + error);
         }
 
         // --- Interface Methods & Properties End --- //
@@ -258,7 +258,7 @@ namespace TelemetryTAWrapper
                 OutputMetadata = outputMetaData
             };
 
-            Logger.Instance.WriteLog(ErrorLevel.DEBUG, StringTable.GetString22() + outputData.JsonData);
+            Logger.Instance.WriteLog(ErrorLevel.Debug, StringTable.GetString22() + outputData.JsonData);
             NotifyEvent.Invoke(this, outputData);
         }
 
@@ -310,14 +310,14 @@ namespace TelemetryTAWrapper
 
             if (!Directory.Exists(pcmLogSource))
             {
-                Logger.Instance.WriteLog(ErrorLevel.ERROR, StringTable.GetString24());
+                Logger.Instance.WriteLog(ErrorLevel.Error, StringTable.GetString24());
                 return;
             }
 
             if (!Directory.Exists(pcmLogDest))
             {
                 Directory.CreateDirectory(pcmLogDest);
-                Logger.Instance.WriteLog(ErrorLevel.INFO, StringTable.GetString25() + pcmLogDest);
+                Logger.Instance.WriteLog(ErrorLevel.Info, StringTable.GetString25() + pcmLogDest);
             }
             
             try
@@ -329,11 +329,11 @@ namespace TelemetryTAWrapper
                 proc.StartInfo.RedirectStandardOutput = true;
                 proc.Start();
                 proc.WaitForExit();
-                Logger.Instance.WriteLog(ErrorLevel.INFO, StringTable.GetString30() + pcmScript);
+                Logger.Instance.WriteLog(ErrorLevel.Info, StringTable.GetString30() + pcmScript);
             }
             catch(Exception ex)
             {
-                Logger.Instance.WriteLog(ErrorLevel.ERROR, StringTable.GetString31() + ex.Message);
+                Logger.Instance.WriteLog(ErrorLevel.Error, StringTable.GetString31() + ex.Message);
             }
         }
     }

@@ -1,4 +1,4 @@
 namespace HPAExternalAppLib.Model
 {
-    public enum EnumDataOutputChannel { None, Kinesis, Error, IoT };
+    public enum EnumDataOutputChannel { None, Kinesis, Error, IoT, TELEMETRY_EXTERNAL_SERVICE };
 }

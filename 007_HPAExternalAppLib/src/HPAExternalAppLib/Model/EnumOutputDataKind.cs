@@ -1,4 +1,4 @@
 namespace HPAExternalAppLib.Model
 {
-    public enum EnumOutputDataKind { None, ARRAY, OBJECT, MIX };
+    public enum EnumOutputDataKind { None, ARRAY, OBJECT, MIX, TELEMETRY_DATA };
 }
