@@ -174,12 +174,12 @@ namespace System.Management
             var now = EmbeddedController.ReadNotifyBuffer();
             if (now != null)
             {
-                if (seen != null && now != seen)
+                bool changed = seen != null && now != seen;
+                seen = now;
+                if (changed)
                 {
-                    seen = now;
                     EventArrived?.Invoke(this, new EventArrivedEventArgs());
                 }
-                seen = now;
             }
             lock (this)
             {
