@@ -11,6 +11,7 @@ typedef uint16_t WCHAR;
 #define S_OK 0
 #define E_NOT_FOUND ((int32_t)0x80070490)           /* HRESULT_FROM_WIN32(ERROR_NOT_FOUND) */
 #define E_INSUFFICIENT_BUFFER ((int32_t)0x8007007A) /* HRESULT_FROM_WIN32(ERROR_INSUFFICIENT_BUFFER) */
+#define E_INVALIDARG ((int32_t)0x80070057)
 
 /* UTF-8 to UTF-16 with terminator; the length, or -1 when it does not fit into cap chars */
 static int to_utf16(const char *s, WCHAR *out, int cap)
@@ -46,6 +47,8 @@ static int same(const WCHAR *a, const WCHAR *b)
 int32_t SHLoadIndirectString(const WCHAR *pszSource, WCHAR *pszOutBuf, int32_t cchOutBuf, void **ppvReserved)
 {
     (void)ppvReserved;
+    if (!pszSource || !pszOutBuf)
+        return E_INVALIDARG;
     if (pszSource[0] != '@' || pszSource[1] != '{') {
         int32_t n = 0;
         while (pszSource[n]) n++;

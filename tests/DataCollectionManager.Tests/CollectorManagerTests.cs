@@ -50,15 +50,14 @@ namespace DataCollectionManager.Tests
             foreach (var manager in managers)
             {
                 manager.Dispose();
-                // Mono has no ServiceController, so StopCollecting keeps the watcher: end it here.
-                ((IDisposable)typeof(CollectorManager).GetField("ECPM1Watcher", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager))?.Dispose();
             }
         }
 
-        private void Wmi(string classes, string registers, string notify = "", string readOnly = "")
+        private void Wmi(string classes, string registers, string notify = "", string readOnly = "", string driverService = "Running")
         {
             File.WriteAllText(wmiFile, $$"""
-                { "classes": { "hpqBIntM": [ { "InstanceName": "ACPI\\PNP0C14\\0_0" } ] {{classes}} },
+                { "classes": { "hpqBIntM": [ { "InstanceName": "ACPI\\PNP0C14\\0_0" } ] {{classes}},
+                    "Win32_Service": [ { "Name": "TelemetryDriverService", "State": "{{driverService}}" }, { "Name": "TelemetryMonitorService", "State": "Running" } ] },
                   "ec": { "registers": { {{registers}} }, "readOnly": [ {{readOnly}} ], "notify": "{{notify}}" } }
                 """);
         }
@@ -221,6 +220,25 @@ namespace DataCollectionManager.Tests
             Assert.True(second.StopCollecting());
             Assert.Equal(0, Register(0x0A));
             Assert.Equal(0, Register(0x0B));
+        }
+
+        [Fact]
+        public void Stop_ServiceNotRunningKeepsNotifications_BothRunningEndsThem()
+        {
+            Wmi(Driver, Device, driverService: "Stopped");
+            var manager = Manager();
+            var received = new BlockingCollection<List<IDataElement>>();
+            manager.RegisterCallback(CollectorType.PCM, elements => received.Add(elements));
+            Assert.Equal(1, manager.StartCollecting());
+            Assert.True(manager.StopCollecting());
+            var notify = "00 " + Record(DataType.PCM_SENSOR, Minutes(10));
+            Wmi(Driver, Device, notify, driverService: "Stopped");
+            Assert.True(received.TryTake(out _, 10000));
+
+            Wmi(Driver, Device, notify);
+            Assert.True(manager.StopCollecting());
+            Wmi(Driver, Device, "00 " + Record(DataType.PCM_SENSOR, Minutes(9)));
+            Assert.False(received.TryTake(out _, 2000));
         }
     }
 }

@@ -48,13 +48,7 @@ namespace TelemetryTAWrapper.Tests
 
         public void Dispose()
         {
-            var manager = Manager;
             plugin.Dispose();
-            // Mono has no ServiceController, so StopCollecting keeps the watcher: end it here.
-            if (manager != null)
-            {
-                ((IDisposable)typeof(CollectorManager).GetField("ECPM1Watcher", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager))?.Dispose();
-            }
         }
 
         // The plug-in keeps one CollectorManager for the process.
@@ -67,7 +61,8 @@ namespace TelemetryTAWrapper.Tests
         private void Wmi(string classes, string registers, string notify = "", string readOnly = "")
         {
             File.WriteAllText(wmiFile, $$"""
-                { "classes": { "hpqBIntM": [ { "InstanceName": "ACPI\\PNP0C14\\0_0" } ] {{classes}} },
+                { "classes": { "hpqBIntM": [ { "InstanceName": "ACPI\\PNP0C14\\0_0" } ] {{classes}},
+                    "Win32_Service": [ { "Name": "TelemetryDriverService", "State": "Running" }, { "Name": "TelemetryMonitorService", "State": "Running" } ] },
                   "ec": { "registers": { {{registers}} }, "readOnly": [ {{readOnly}} ], "notify": "{{notify}}" } }
                 """);
         }
