@@ -1,14 +1,12 @@
 using System;
-using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using DateCollection.Common;
-using Newtonsoft.Json.Linq;
+using Tests.Shared;
 using Xunit;
 
 namespace DataCollectionManager.Tests
@@ -28,18 +26,7 @@ namespace DataCollectionManager.Tests
 
         public CollectorManagerTests()
         {
-            foreach (var file in Directory.GetFiles(".", "C:*"))
-            {
-                File.Delete(file);
-            }
-            foreach (var dir in Directory.GetDirectories(".", "C:*"))
-            {
-                Directory.Delete(dir, true);
-            }
-            foreach (var name in new[] { "collectors", "dataCallbackDelegates" })
-            {
-                ((IDictionary)typeof(DataCollectorFactory).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-            }
+            CollectorStandIns.Reset();
             Environment.SetEnvironmentVariable("WMI_STUB_FILE", wmiFile);
             Environment.SetEnvironmentVariable("POWER_STUB_FILE", powerFile);
             Power("Online", "High", 1);
@@ -55,11 +42,7 @@ namespace DataCollectionManager.Tests
 
         private void Wmi(string classes, string registers, string notify = "", string readOnly = "", string driverService = "Running")
         {
-            File.WriteAllText(wmiFile, $$"""
-                { "classes": { "hpqBIntM": [ { "InstanceName": "ACPI\\PNP0C14\\0_0" } ] {{classes}},
-                    "Win32_Service": [ { "Name": "TelemetryDriverService", "State": "{{driverService}}" }, { "Name": "TelemetryMonitorService", "State": "Running" } ] },
-                  "ec": { "registers": { {{registers}} }, "readOnly": [ {{readOnly}} ], "notify": "{{notify}}" } }
-                """);
+            CollectorStandIns.Wmi(wmiFile, classes, registers, notify, readOnly, driverService);
         }
 
         private void Power(string line, string charge, double percent)
@@ -69,7 +52,7 @@ namespace DataCollectionManager.Tests
 
         private int Register(int offset)
         {
-            return (int)JObject.Parse(File.ReadAllText(wmiFile))["ec"]["registers"]["0x" + offset.ToString("X2")];
+            return CollectorStandIns.Register(wmiFile, offset);
         }
 
         private CollectorManager Manager(string clientId = Client)

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Concurrent;
 using System.Globalization;
 using System.IO;
@@ -10,6 +9,7 @@ using DateCollection.Common;
 using HPAExternalAppLib.Model;
 using HPAExternalAppLib.Model.ExternalConnectors;
 using Newtonsoft.Json.Linq;
+using Tests.Shared;
 using Xunit;
 
 namespace TelemetryTAWrapper.Tests
@@ -27,18 +27,7 @@ namespace TelemetryTAWrapper.Tests
 
         public ExternalTAWrapperTests()
         {
-            foreach (var file in Directory.GetFiles(".", "C:*"))
-            {
-                File.Delete(file);
-            }
-            foreach (var dir in Directory.GetDirectories(".", "C:*"))
-            {
-                Directory.Delete(dir, true);
-            }
-            foreach (var name in new[] { "collectors", "dataCallbackDelegates" })
-            {
-                ((IDictionary)typeof(DataCollectorFactory).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-            }
+            CollectorStandIns.Reset();
             Manager = null;
             Environment.SetEnvironmentVariable("WMI_STUB_FILE", wmiFile);
             Environment.SetEnvironmentVariable("POWER_STUB_FILE", Path.GetFullPath("power.json"));
@@ -60,16 +49,12 @@ namespace TelemetryTAWrapper.Tests
 
         private void Wmi(string classes, string registers, string notify = "", string readOnly = "")
         {
-            File.WriteAllText(wmiFile, $$"""
-                { "classes": { "hpqBIntM": [ { "InstanceName": "ACPI\\PNP0C14\\0_0" } ] {{classes}},
-                    "Win32_Service": [ { "Name": "TelemetryDriverService", "State": "Running" }, { "Name": "TelemetryMonitorService", "State": "Running" } ] },
-                  "ec": { "registers": { {{registers}} }, "readOnly": [ {{readOnly}} ], "notify": "{{notify}}" } }
-                """);
+            CollectorStandIns.Wmi(wmiFile, classes, registers, notify, readOnly, "Running");
         }
 
         private int Register(int offset)
         {
-            return (int)JObject.Parse(File.ReadAllText(wmiFile))["ec"]["registers"]["0x" + offset.ToString("X2")];
+            return CollectorStandIns.Register(wmiFile, offset);
         }
 
         private static string Log()
