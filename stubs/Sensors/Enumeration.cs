@@ -1,6 +1,7 @@
 // Stand-in for Windows.Devices.Enumeration (WinRT) off Windows: the devices of the description file (SENSORS_STUB_FILE).
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using Windows.Devices.Sensors;
 using Windows.Foundation;
@@ -38,7 +39,10 @@ namespace Windows.Devices.Enumeration
         }
     }
 
-    /// <summary>Start raises Added for each described device whose type is the selector; Stop raises Stopped.</summary>
+    /// <summary>
+    /// Start returns at once; on another thread it raises Added for each described device whose type is the selector
+    /// (after the device's "delay" in milliseconds, a slow lookup), then EnumerationCompleted. Stop raises Stopped.
+    /// </summary>
     public sealed class DeviceWatcher
     {
         private readonly string selector;
@@ -50,15 +54,22 @@ namespace Windows.Devices.Enumeration
 
         public event TypedEventHandler<DeviceWatcher, DeviceInformation> Added;
 
+        public event TypedEventHandler<DeviceWatcher, object> EnumerationCompleted;
+
         public event TypedEventHandler<DeviceWatcher, object> Stopped;
 
-        public void Start()
+        public void Start() => new Thread(Enumerate) { IsBackground = true }.Start();
+
+        private void Enumerate()
         {
             foreach (SensorDevice device in SensorDevices.Load())
             {
-                if (string.Equals(device.Type, selector, StringComparison.OrdinalIgnoreCase))
-                    Added?.Invoke(this, new DeviceInformation(device.Id, device.Properties));
+                if (!string.Equals(device.Type, selector, StringComparison.OrdinalIgnoreCase))
+                    continue;
+                Thread.Sleep(device.Delay);
+                Added?.Invoke(this, new DeviceInformation(device.Id, device.Properties));
             }
+            EnumerationCompleted?.Invoke(this, null);
         }
 
         public void Stop() => Stopped?.Invoke(this, null);

@@ -13,6 +13,7 @@ namespace Windows.Devices.Sensors
     {
         public string Id;
         public string Type;
+        public int Delay;
         public Dictionary<string, object> Properties = new Dictionary<string, object>();
         public List<Dictionary<string, object>> Readings = new List<Dictionary<string, object>>();
     }

@@ -156,11 +156,11 @@ namespace DalveMex.Tests
                 ASL_ACSDefaultData s = As<ASL_ACSDefaultData>(d);
                 Assert.Equal((321.5f, 0u), (s.fACS_Default_Lux, s.uiACS_Default_Light_Temperature));
             });
-            // CSD data valid (key 22) and offset 0 valid (key 27) in version 1 (key 28)
-            Row(4, 1, Device("dac63ff6-39e4-43b8-8193-963d1b54c93a", Custom((22, 1), (27, 1), (28, 1))), d =>
+            // CSD data valid (key 22), a 64-bit CSD capability 0 (key 23) and offset 0 valid (key 27) in version 1 (key 28)
+            Row(4, 1, Device("dac63ff6-39e4-43b8-8193-963d1b54c93a", Custom((22, 1), (23, 5000000000L), (27, 1), (28, 1))), d =>
             {
                 ASL_ACSCustomData s = As<ASL_ACSCustomData>(d);
-                Assert.Equal((1000ul, 1f, 2u, 3f, 50f, 24ul), (s.uiACS_Custom_Mp2Timestamp, s.fACS_Custom_LightLevel_Lux, s.uiACS_Custom_LightTemperature_Kelvins, s.fACS_Custom_LightChromaticityX, s.fACS_Custom_UnScaledLux, s.uiACS_Custom_CSD_0));
+                Assert.Equal((1000ul, 1f, 2u, 3f, 50f, 5000000000ul), (s.uiACS_Custom_Mp2Timestamp, s.fACS_Custom_LightLevel_Lux, s.uiACS_Custom_LightTemperature_Kelvins, s.fACS_Custom_LightChromaticityX, s.fACS_Custom_UnScaledLux, s.uiACS_Custom_CSD_0));
                 Assert.Equal((30u, 49u), (s.sACS_Custom_Offset0DataV1.uiSerialNrHigh, s.sACS_Custom_Offset0DataV1.uiMod7Gain));
             });
             Row(5, 0, PrxDevice(1, 7, 550), d =>
@@ -228,6 +228,7 @@ namespace DalveMex.Tests
         [MemberData(nameof(Readings))]
         public void EnabledSensorCallsBackEachDescribedReadingAndDisableUndoesIt(uint idx, uint sub, JObject device, Action<byte[]> check)
         {
+            device["delay"] = 300;      // a device lookup slower than a fixed short wait
             Describe(device);
 
             Assert.Equal(0u, Enable(idx, sub));

@@ -213,7 +213,7 @@ namespace DalveMex
                     CSDFlag = Convert.ToUInt32(acsReadingObj.Properties[LanletraSensorSupportFunc.CustomKey[(int)ASL_CustomACSIndex.AMS_CSD_DATA_VALID_U32]]);
                     if(1==CSDFlag)
                     {
-                        CSD_0 = Convert.ToUInt32(acsReadingObj.Properties[LanletraSensorSupportFunc.CustomKey[(int)ASL_CustomACSIndex.AMS_CSD_CAP_0_U64]]);
+                        CSD_0 = Convert.ToUInt64(acsReadingObj.Properties[LanletraSensorSupportFunc.CustomKey[(int)ASL_CustomACSIndex.AMS_CSD_CAP_0_U64]]);
                         CSD_1 = Convert.ToUInt32(acsReadingObj.Properties[LanletraSensorSupportFunc.CustomKey[(int)ASL_CustomACSIndex.AMS_CSD_CAP_1_U32]]);
                         CSD_2 = Convert.ToUInt32(acsReadingObj.Properties[LanletraSensorSupportFunc.CustomKey[(int)ASL_CustomACSIndex.AMS_CSD_CAP_2_U32]]);
                         CSD_3 = Convert.ToUInt32(acsReadingObj.Properties[LanletraSensorSupportFunc.CustomKey[(int)ASL_CustomACSIndex.AMS_CSD_CAP_3_U32]]);
@@ -355,8 +355,7 @@ namespace DalveMex
                         LanletraSensorACS.watcherDefaultACS = DeviceInformation.CreateWatcher(LightSensor.GetDeviceSelector());
                         LanletraSensorACS.watcherDefaultACS.Added += LanletraSensorACS.OnDefaultACSAdded;
                         LanletraSensorACS.watcherDefaultACS.Stopped += LanletraSensorACS.OnDefaultACSStopped;
-                        LanletraSensorACS.watcherDefaultACS.Start();
-                        Thread.Sleep(200);
+                        LanletraSensorSupportFunc.LanletraWaitForSensor(LanletraSensorACS.watcherDefaultACS, () => LanletraSensorACS.clDefaultACS != null);
                         if (LanletraSensorACS.clDefaultACS != null)
                         {
                             LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraEnableACS: clDefaultACS is not null\n", 
@@ -381,8 +380,7 @@ namespace DalveMex
                         watcherCustomACS = DeviceInformation.CreateWatcher(LanletraSensorACS.strCustomACSSelector);
                         LanletraSensorACS.watcherCustomACS.Added += LanletraSensorACS.OnCustomACSAdded;
                         LanletraSensorACS.watcherCustomACS.Stopped += LanletraSensorACS.OnCustomACSStopped;
-                        LanletraSensorACS.watcherCustomACS.Start();
-                        Thread.Sleep(200);
+                        LanletraSensorSupportFunc.LanletraWaitForSensor(LanletraSensorACS.watcherCustomACS, () => LanletraSensorACS.clCustomACS != null);
                         if (LanletraSensorACS.clCustomACS != null)
                         {
                             LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraEnableACS: clCustomACS is not null\n",

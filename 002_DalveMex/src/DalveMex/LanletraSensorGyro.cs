@@ -114,8 +114,7 @@ namespace DalveMex
                         watcherDefaultGyro.Added += OnDefaultGyroAdded;
                         watcherDefaultGyro.Stopped += OnDefaultGyroStopped;
 
-                        watcherDefaultGyro.Start();
-                        System.Threading.Thread.Sleep(200);
+                        LanletraWaitForSensor(watcherDefaultGyro, () => clDefaultGyro != null);
 
                         if (clDefaultGyro != null)
                         {

@@ -134,8 +134,7 @@ namespace DalveMex
                         watcherCustomDefaultGyro2 = DeviceInformation.CreateWatcher(strCustomDefaultGyro2Selector);
                         watcherCustomDefaultGyro2.Added += OnCustomDefaultGyro2Added;
                         watcherCustomDefaultGyro2.Stopped += OnCustomDefaultGyro2Stopped;
-                        watcherCustomDefaultGyro2.Start();
-                        System.Threading.Thread.Sleep(200);
+                        LanletraWaitForSensor(watcherCustomDefaultGyro2, () => clCustomDefaultGyro2 != null);
 
                         if (clCustomDefaultGyro2 != null)
                         {

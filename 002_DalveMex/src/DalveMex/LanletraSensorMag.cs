@@ -362,8 +362,7 @@ namespace DalveMex
                         watcherDefaultMag = DeviceInformation.CreateWatcher(Magnetometer.GetDeviceSelector());
                         watcherDefaultMag.Added += OnDefaultMagAdded;
                         watcherDefaultMag.Stopped += OnDefaultMagStopped;
-                        watcherDefaultMag.Start();
-                        Thread.Sleep(200);
+                        LanletraSensorSupportFunc.LanletraWaitForSensor(watcherDefaultMag, () => clDefaultMag != null);
                         if (clDefaultMag == null)
                         {
                             LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraEnableMag: clDefaultMag is null\n",LanletraSensorSupportFunc.fptrLog);
@@ -384,8 +383,7 @@ namespace DalveMex
                         watcherRotVectorMag = DeviceInformation.CreateWatcher(OrientationSensor.GetDeviceSelector(Windows.Devices.Sensors.SensorReadingType.Absolute));
                         watcherRotVectorMag.Added += OnRotVectorMagAdded;
                         watcherRotVectorMag.Stopped += OnRotVectorMagStopped;
-                        watcherRotVectorMag.Start();
-                        Thread.Sleep(200);
+                        LanletraSensorSupportFunc.LanletraWaitForSensor(watcherRotVectorMag, () => clRotVectorMag != null);
                         if (clRotVectorMag == null)
                         {
                             LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraEnableMag: clRotVectorMag is null\n",LanletraSensorSupportFunc.fptrLog);
@@ -407,8 +405,7 @@ namespace DalveMex
                         watcherRawCustomMag = DeviceInformation.CreateWatcher(strRawCustomMagSelector);
                         watcherRawCustomMag.Added += OnRawCustomMagAdded;
                         watcherRawCustomMag.Stopped += OnRawCustomMagStopped;
-                        watcherRawCustomMag.Start();
-                        Thread.Sleep(200);
+                        LanletraSensorSupportFunc.LanletraWaitForSensor(watcherRawCustomMag, () => clRawCustomMag != null);
                         if (clRawCustomMag == null)
                         {
                             LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraEnableMag: clRawCustomMag is null\n",LanletraSensorSupportFunc.fptrLog);
@@ -429,8 +426,7 @@ namespace DalveMex
                         watcherCompassMag = DeviceInformation.CreateWatcher(Compass.GetDeviceSelector());
                         watcherCompassMag.Added += OnCompassMagAdded;
                         watcherCompassMag.Stopped += OnCompassMagStopped;
-                        watcherCompassMag.Start();
-                        Thread.Sleep(200);
+                        LanletraSensorSupportFunc.LanletraWaitForSensor(watcherCompassMag, () => clCompassMag != null);
                         if (clCompassMag == null)
                         {
                             LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraEnableMag: clCompassMag is null\n", LanletraSensorSupportFunc.fptrLog);

@@ -318,9 +318,8 @@ namespace DalveMex
                                 watcherDefaultAccel = DeviceInformation.CreateWatcher(Accelerometer.GetDeviceSelector(AccelerometerReadingType.Standard));
                                 watcherDefaultAccel.Added += OnDefaultAccelAdded;
                                 watcherDefaultAccel.Stopped += OnDefaultAccelStopped;
-                                watcherDefaultAccel.Start();
+                                LanletraSensorSupportFunc.LanletraWaitForSensor(watcherDefaultAccel, () => clDefaultAccel != null);
 
-                                Thread.Sleep(200);
 
                                 if (clDefaultAccel == null)
                                 {
@@ -344,9 +343,8 @@ namespace DalveMex
                                 watcherSimpleOrientationAccel = DeviceInformation.CreateWatcher(SimpleOrientationSensor.GetDeviceSelector());
                                 watcherSimpleOrientationAccel.Added += OnSimpleOrientationAccelAdded;
                                 watcherSimpleOrientationAccel.Stopped += OnSimpleOrientationAccelStopped;
-                                watcherSimpleOrientationAccel.Start();
+                                LanletraSensorSupportFunc.LanletraWaitForSensor(watcherSimpleOrientationAccel, () => clSimpleOrientationAccel != null);
 
-                                Thread.Sleep(200);
 
                                 if (clSimpleOrientationAccel == null)
                                 {
@@ -370,9 +368,8 @@ namespace DalveMex
                                 watcherRawCustomAccel = DeviceInformation.CreateWatcher(strRawCustomAccelSelector);
                                 watcherRawCustomAccel.Added += OnRawCustomAccelAdded;
                                 watcherRawCustomAccel.Stopped += OnRawCustomAccelStopped;
-                                watcherRawCustomAccel.Start();
+                                LanletraSensorSupportFunc.LanletraWaitForSensor(watcherRawCustomAccel, () => clRawCustomAccel != null);
 
-                                Thread.Sleep(200);
 
                                 if (clRawCustomAccel == null)
                                 {

@@ -261,10 +261,9 @@ internal class LanletraSensorVirtualCustom
                     watcherVirtualCustom = DeviceInformation.CreateWatcher(strVirtualCustomSelector);
                     watcherVirtualCustom.Added += OnVirtualCustomSensorAdded;
                     watcherVirtualCustom.Stopped += OnVirtualCustomSensorStopped;
-                    watcherVirtualCustom.Start();
 
                     // Set Data Handler After device arrival Due to Time Lag...
-                    Thread.Sleep(200);
+                    LanletraSensorSupportFunc.LanletraWaitForSensor(watcherVirtualCustom, () => clVirtualCustom != null);
 
                     if (clVirtualCustom == null)
                     {

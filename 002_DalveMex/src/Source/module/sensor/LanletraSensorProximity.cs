@@ -757,9 +757,8 @@ namespace DalveMex
                         watcherDefaultPRX.Added += OnDefaultPRXSensorAdded;
                         watcherDefaultPRX.Stopped += OnDefaultPRXStopped;
 
-                        watcherDefaultPRX.Start();
+                        LanletraSensorSupportFunc.LanletraWaitForSensor(watcherDefaultPRX, () => clDefaultPRX != null);
 
-                        System.Threading.Thread.Sleep(100);
                         if (clDefaultPRX == null)
                         {
                             LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraEnablePRX: clDefaultPRX is null\n", LanletraSensorSupportFunc.fptrLog);
@@ -784,9 +783,8 @@ namespace DalveMex
 
                             watcherCustomDefaultPRX.Added += OnCustomDefaultPRXAdded;
                             watcherCustomDefaultPRX.Stopped += OnCustomDefaultPRXStopped;
-                            watcherCustomDefaultPRX.Start();
+                            LanletraSensorSupportFunc.LanletraWaitForSensor(watcherCustomDefaultPRX, () => clCustomDefaultPRX != null);
 
-                            System.Threading.Thread.Sleep(100);
                             if (clCustomDefaultPRX == null)
                             {
                                 LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraEnablePRX: clCustomDefaultPRX is null\n", LanletraSensorSupportFunc.fptrLog);
@@ -811,9 +809,8 @@ namespace DalveMex
 
                             watcherCustomRecorderPRX.Added += OnCustomRecorderPRXAdded;
                             watcherCustomRecorderPRX.Stopped += OnCustomRecorderPRXStopped;
-                            watcherCustomRecorderPRX.Start();
+                            LanletraSensorSupportFunc.LanletraWaitForSensor(watcherCustomRecorderPRX, () => clCustomRecorderPRX != null);
 
-                            System.Threading.Thread.Sleep(100);
                             if (clCustomRecorderPRX == null)
                             {
                                 LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraEnablePRX: clCustomRecorderPRX is null\n", LanletraSensorSupportFunc.fptrLog);
@@ -839,9 +836,8 @@ namespace DalveMex
 
                             watcherCustomFaceInfoPRX.Added += OnCustomFaceInfoPRXAdded;
                             watcherCustomFaceInfoPRX.Stopped += OnCustomFaceInfoPRXStopped;
-                            watcherCustomFaceInfoPRX.Start();
+                            LanletraSensorSupportFunc.LanletraWaitForSensor(watcherCustomFaceInfoPRX, () => clCustomFaceInfoPRX != null);
 
-                            System.Threading.Thread.Sleep(100);
                             if (clCustomFaceInfoPRX == null)
                             {
                                 LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraEnablePRX: clCustomFaceInfoPRX is null\n", LanletraSensorSupportFunc.fptrLog);
@@ -866,9 +862,8 @@ namespace DalveMex
 
                             watcherCustomGesturePosturePRX.Added += OnCustomGesturePosturePRXAdded;
                             watcherCustomGesturePosturePRX.Stopped += OnCustomGesturePosturePRXStopped;
-                            watcherCustomGesturePosturePRX.Start();
+                            LanletraSensorSupportFunc.LanletraWaitForSensor(watcherCustomGesturePosturePRX, () => clCustomGesturePosturePRX != null);
 
-                            System.Threading.Thread.Sleep(100);
                             if (clCustomGesturePosturePRX == null)
                             {
                                 LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraEnablePRX: clCustomGesturePosturePRX is null\n", LanletraSensorSupportFunc.fptrLog);
@@ -1001,6 +996,7 @@ namespace DalveMex
             LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraGetDataPRX: SensorSubIdx: "+ mtStInArg.uiSensorSubIdx.ToString() + "\n", LanletraSensorSupportFunc.fptrLog);
             
             
+            System.Threading.Monitor.Enter(syncLock);
             /**  CUSTOM Recorder
              *  ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_RECORDER       = 2
              **/
@@ -1039,6 +1035,7 @@ namespace DalveMex
                 LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraGetDataPRX: SensorSubIdx Not supported\n", LanletraSensorSupportFunc.fptrLog);
                 enStatus = ASL_STATUS.eSTATUS_FAILURE;
             }
+            System.Threading.Monitor.Exit(syncLock);
             System.Buffer.MemoryCopy(&mtStOutArg, pOutArg, sizeof(ASL_ARG_OUT), sizeof(ASL_ARG_OUT));
             LanletraSensorSupportFunc.LanletraLogDebugMessage("LanletraGetDataPRX : Exit!\n", LanletraSensorSupportFunc.fptrLog);
 

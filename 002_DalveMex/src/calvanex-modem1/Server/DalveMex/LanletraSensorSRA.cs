@@ -208,9 +208,8 @@ namespace DalveMex
                         watcherDefaultSRA = DeviceInformation.CreateWatcher(strSRASelector);
                         watcherDefaultSRA.Added += (OnDefaultSRAAdded);
                         watcherDefaultSRA.Stopped += (OnDefaultSRAStopped);
-                        watcherDefaultSRA.Start();
+                        LanletraSensorSupportFunc.LanletraWaitForSensor(watcherDefaultSRA, () => LanletraSensorSRA.clDefaultSRA != null);
 
-                        System.Threading.Thread.Sleep(200);
 
                         if (LanletraSensorSRA.clDefaultSRA == null)
                         {

@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.IO;
 using System.Threading;
+using Windows.Devices.Enumeration;
 namespace DalveMex
 {    
     public class LanletraSensorSupportFunc
@@ -22,6 +23,8 @@ namespace DalveMex
         /* Report interval (ms) of the default and the custom ACS sensor */
         public static uint uiACSDefaultReportInterval = 16;
         public static uint uiACSCustomReportInterval = 16;
+        /* Time (ms) a sensor that the device watcher found has to open in */
+        const int iSensorOpenTimeout = 5000;
 
         public static string CustomKey_Mp2Timestamp = "{9ae94b4a-5ee7-4b16-81bd-0d6d44fb3f45} 0";
         public static string[] CustomKey = new string[]{ 
@@ -107,6 +110,29 @@ namespace DalveMex
                 fp.Write(dataToWrite, 0, dataToWrite.Length);
             }
             Monitor.Exit(syncObj);
+        }
+
+        /* Start the device watcher and wait until its Added handler has opened the sensor, or until the enumeration
+           completed without a device; a sensor not opened in time stops the watcher, so that it is not opened later */
+        public static void LanletraWaitForSensor(DeviceWatcher watcher, Func<bool> isSensorOpened)
+        {
+            int iDevicesAdded = 0;
+            bool bEnumerationCompleted = false;
+            watcher.Added += (sender, device) => Interlocked.Increment(ref iDevicesAdded);
+            watcher.EnumerationCompleted += (sender, obj) => Volatile.Write(ref bEnumerationCompleted, true);
+            watcher.Start();
+            for (int iWaited = 0; !isSensorOpened() && iWaited < iSensorOpenTimeout; iWaited += 10)
+            {
+                if (Volatile.Read(ref bEnumerationCompleted) && Volatile.Read(ref iDevicesAdded) == 0)
+                {
+                    break;
+                }
+                Thread.Sleep(10);
+            }
+            if (!isSensorOpened())
+            {
+                watcher.Stop();
+            }
         }
 
         /* Register the event callback, the log file and the additional information - Dynamic Architecture Support */
@@ -598,7 +624,7 @@ namespace DalveMex
                 }
             }
 
-            if ((uiIsAccelEnabled == 0) && (uiIsGyroEnabled == 0) && (uiIsSRAEnabled == 0) && (uiIsACSEnabled == 0) && (uiIsProximityEnabled ==0) && (uiIsVirtualCustomEnabled == 0))
+            if ((uiIsAccelEnabled == 0) && (uiIsGyroEnabled == 0) && (uiIsMagEnabled == 0) && (uiIsGyro2Enabled == 0) && (uiIsSRAEnabled == 0) && (uiIsACSEnabled == 0) && (uiIsProximityEnabled ==0) && (uiIsVirtualCustomEnabled == 0))
             {
                 cbFunOnEvent = null;
                 eStatus = ASL_STATUS.eSTATUS_SUCCESS;
