@@ -322,12 +322,13 @@ namespace TelemetryTAWrapper
             
             try
             {
-                Process proc = new Process();
+                using Process proc = new Process();
                 proc.StartInfo.FileName = StringTable.GetString26();
                 proc.StartInfo.Arguments = StringTable.GetString27() + pcmScript + StringTable.GetString28() + pcmLogSource + StringTable.GetString29();
                 proc.StartInfo.UseShellExecute = false;
                 proc.StartInfo.RedirectStandardOutput = true;
                 proc.Start();
+                proc.StandardOutput.ReadToEnd();
                 proc.WaitForExit();
                 Logger.Instance.WriteLog(ErrorLevel.Info, StringTable.GetString30() + pcmScript);
             }
