@@ -47,7 +47,7 @@ public class PcmDataCollectorTests : IDisposable
         var collector = NewCollector("parse");
         DateTime time = DateTime.Today.AddDays(-1).AddHours(13).AddMinutes(45).AddSeconds(30);
         var e = (PcmDataElement)Parse(collector, Record(time, 3, 5000, 3333, 1234), DataType.PCM_CHARGER).Single();
-        Assert.Equal((time, "Suspend", 1.234, 3.333, 4.113, 5000L, "PCM_CHARGER", 60u, PCMDataConstants.schemaVersion),
+        Assert.Equal((time, "Suspend", 3.333, 1.234, 4.113, 5000L, "PCM_CHARGER", 60u, PCMDataConstants.schemaVersion),
             (e.SampleTime, e.PowerState, e.Bus, e.Current, e.Power, e.Duration, e.TelemetryType, e.CollectFrequency, e.SchemaVersion));
 
         string log = TestConfig.NewLog("parse");

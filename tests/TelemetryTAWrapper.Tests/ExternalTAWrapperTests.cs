@@ -150,8 +150,8 @@ namespace TelemetryTAWrapper.Tests
                 // no smart battery: the records are stored as DT_PCM_SENSOR (3) and DT_PCM_CHARGER (4)
                 Assert.Equal(3 + i, (int)item["1"]);
                 Assert.Equal("Resume", (string)item["2"]);
-                Assert.Equal(1.5, (double)item["3"]);
-                Assert.Equal(12.0, (double)item["4"]);
+                Assert.Equal(12.0, (double)item["3"]);
+                Assert.Equal(1.5, (double)item["4"]);
                 Assert.Equal(18.0, (double)item["5"]);
                 Assert.Equal(time.AddSeconds(i).ToString("yyyyMMdd'T'HHmmss"), (string)item["6"]);
                 Assert.Equal(TimeZoneInfo.Local.BaseUtcOffset.Hours, (int)item["7"]);

@@ -90,8 +90,8 @@ namespace PCMDataCollector
                 int current = GetNumber(durationArray, 0, 15);  //mA 
                 double busScale = Math.Round((1 * 0.001), 3, MidpointRounding.AwayFromZero);
                 double currentScale = Math.Round((1 * 0.001), 3, MidpointRounding.AwayFromZero);
-                double bus = Math.Round((busScale * current), 3, MidpointRounding.AwayFromZero);
-                double currents = Math.Round((currentScale * voltage), 3, MidpointRounding.AwayFromZero);
+                double bus = Math.Round((busScale * voltage), 3, MidpointRounding.AwayFromZero);
+                double currents = Math.Round((currentScale * current), 3, MidpointRounding.AwayFromZero);
                 double pwrs = Math.Round((bus * currents), 3, MidpointRounding.AwayFromZero);
                 var ts = TimeZoneInfo.Local.BaseUtcOffset;
                 ele = new PcmDataElement()
