@@ -90,6 +90,12 @@ public class CommonTests : IDisposable
         var rolled = Directory.GetFiles(TestConfig.LogDir, "DataCollection_*.log").Where(f => f != log).Select(f => new FileInfo(f)).ToList();
         Assert.Equal(2, rolled.Count);
         Assert.Contains(rolled, f => f.Length == 3145728L);
+
+        // an unsigned config, with no line break after its closing brace, still sets the level
+        TestConfig.Use(TestConfig.ShippedJson.Replace("\"Info\"", "\"Debug\""));
+        log = TestConfig.NewLog("logtest");
+        Logger.Instance.WriteLog(ErrorLevel.Debug, "unsigned debug");
+        Assert.EndsWith("unsigned debug", File.ReadAllLines(log).Single());
     }
 
     [Fact]
@@ -137,5 +143,14 @@ public class CommonTests : IDisposable
         Assert.False(SecurityUtil.VerifyExternalLib(new FileInfo(dir + "\\Missing.dll")));
         Assert.False(SecurityUtil.VerifyExternalLib(new FileInfo(dir + "\\Newtonsoft.Json.dll")));
         Assert.True(SecurityUtil.VerifyApplicationSign());
+
+        // a copy is accepted until one byte of its metadata (a field name in the string heap) is changed
+        string copy = Path.Combine(Path.GetTempPath(), "SignCheck.Common.dll");
+        byte[] bytes = File.ReadAllBytes(Path.Combine(dir, "DateCollection.Common.dll"));
+        File.WriteAllBytes(copy, bytes);
+        Assert.True(SecurityUtil.VerifyExternalLib(new FileInfo(copy)));
+        bytes[System.Text.Encoding.GetEncoding(28591).GetString(bytes).IndexOf("FAILED_TO_VERIFY_LIB", StringComparison.Ordinal)] ^= 0x20;
+        File.WriteAllBytes(copy, bytes);
+        Assert.False(SecurityUtil.VerifyExternalLib(new FileInfo(copy)));
     }
 }

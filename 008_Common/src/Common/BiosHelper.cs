@@ -14,10 +14,11 @@ namespace DateCollection.Common
             bool isSupport = false;
             try
             {
-                ManagementObjectSearcher mosSS = new ManagementObjectSearcher(Constants.QUERY_CMD_STRING);
-                ManagementObjectCollection queryCol = mosSS.Get();
+                using ManagementObjectSearcher mosSS = new ManagementObjectSearcher(Constants.QUERY_CMD_STRING);
+                using ManagementObjectCollection queryCol = mosSS.Get();
                 foreach (ManagementObject mo in queryCol)
                 {
+                    mo.Dispose();
                     isSupport = true;
                     break;
                 }

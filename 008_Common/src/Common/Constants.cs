@@ -104,6 +104,7 @@ namespace DateCollection.Common
         public const string FAILED_TO_ENCRYPT = "Failed to encrypt data: ";
         public const string FAILED_TO_DECRYPT = "Failed to decrypt file: ";
         public const string FAILED_TO_VERIFY_LIB = "Failed to verify library: ";
+        public const string INVALID_STRONG_NAME = "invalid strong-name signature ";
 
         /// <summary>
         /// PCM data collector messages

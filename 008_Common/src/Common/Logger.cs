@@ -52,8 +52,9 @@ namespace DateCollection.Common
                         return;
                     }
 
-                    int index = content.LastIndexOf(Environment.NewLine, StringComparison.Ordinal);
-                    JObject jobj = JObject.Parse(content.Remove(index));
+                    // the JSON object ends at its last brace; a signature line may follow it
+                    int index = content.LastIndexOf('}');
+                    JObject jobj = JObject.Parse(content.Substring(0, index + 1));
 
                     if (jobj != null && jobj.ContainsKey(Constants.LOG_LEVEL) && Enum.IsDefined(typeof(ErrorLevel), (string)jobj[Constants.LOG_LEVEL]))
                     {
@@ -106,6 +107,7 @@ namespace DateCollection.Common
             logStr += Constants.LOG_MAC_LEFT + callStack.GetMethod().DeclaringType.Name + Constants.LOG_PRE_RIGHT;
             logStr += Constants.LOG_MAC_MID + callStack.GetMethod().Name + Constants.LOG_MAC_RIGHT;
 
+            lock (locker)
             try
             {
                 //create the log subdirectory within the log root directory
