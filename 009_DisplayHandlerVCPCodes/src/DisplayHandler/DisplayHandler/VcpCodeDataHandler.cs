@@ -144,7 +144,7 @@ namespace IXVEVO.Displays.DisplayHandler
                 returnPowerValue = Math.Round(powerMultiplied, 1).ToString(CultureInfo.InvariantCulture) + " W";
             }
 
-            if (powerMultiplied == 0)
+            if (powerMultiplied == 0 || double.IsNaN(powerMultiplied))
             {
                 returnPowerValue = " Data not available ";
             }
@@ -174,10 +174,16 @@ namespace IXVEVO.Displays.DisplayHandler
                 IVcpCodeGenerator vcpCodeGenerator = CreatorFactory.GetVcpCodeGenerator(monitorModel.IsLegacy);
 
                 vcpCodeGenerator.GetHexValueOfCommandID(CommandID.PowerConceptionPointer, out bool isSubCodeArchitect, out FeatureType featureType, out byte vcpCommandByte, out byte subCodeByte, out VcpCodeType vcpCodeType);
-                MonitorVcpHandler.SetVcpFeature(monitorModel.MonitorHandle, vcpCommandByte, pointer);
+                bool isPointSelected = MonitorVcpHandler.SetVcpFeature(monitorModel.MonitorHandle, vcpCommandByte, pointer);
 
                 vcpCodeGenerator.GetHexValueOfCommandID(CommandID.PowerUsage, out isSubCodeArchitect, out featureType, out byte vcpCommandBytePower, out subCodeByte, out vcpCodeType);
-                MonitorVcpHandler.GetVcpFeature(monitorModel.MonitorHandle, vcpCommandBytePower, out pointerPower);
+                if (!isPointSelected || !MonitorVcpHandler.GetVcpFeature(monitorModel.MonitorHandle, vcpCommandBytePower, out pointerPower))
+                {
+                    // a point the monitor does not answer leaves a consumption that uses it not available
+                    powerConceptionCollection.Add(pointer, double.NaN);
+                    pointer++;
+                    continue;
+                }
 
                 string vcpCommandByteValue = pointerPower.ToString("X");
                 string curveConsumption;

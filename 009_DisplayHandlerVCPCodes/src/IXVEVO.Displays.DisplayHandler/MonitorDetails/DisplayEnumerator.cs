@@ -403,7 +403,7 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
                     uint displayId = 0;
                     while (WinApi.EnumDisplayDevices(adapterName, displayId, ref displayDevice, 1))
                     {
-                        if (string.IsNullOrEmpty(displayDevice.DeviceName) && string.IsNullOrEmpty(displayDevice.DeviceID)) continue;
+                        if (string.IsNullOrEmpty(displayDevice.DeviceName) && string.IsNullOrEmpty(displayDevice.DeviceID)) { displayId++; continue; }
                         string[] deviceInfo = null;
                         var screenObject = this.GetDisplayResolution(displayDevice.DeviceName);
                         if (displayDevice.DeviceID.Contains("#") && displayDevice.DeviceID.Contains("&"))
@@ -639,7 +639,7 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
                 uint displayId = 0;
                 while (WinApi.EnumDisplayDevices(adapterName, displayId, ref displayDevice, 1))
                 {
-                    if (string.IsNullOrEmpty(displayDevice.DeviceName) && string.IsNullOrEmpty(displayDevice.DeviceID)) continue;
+                    if (string.IsNullOrEmpty(displayDevice.DeviceName) && string.IsNullOrEmpty(displayDevice.DeviceID)) { displayId++; continue; }
                     if (!listIdCollections.ContainsKey(displayDevice.DeviceID))
                     {
                         logger.WriteLog(EventLevel.Informational, $"{displayDevice.DeviceID} - {displayDevice.DeviceName} - {displayDevice.StateFlags}");
@@ -773,11 +773,12 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
             Thread.Sleep(3000);
             try
             {
-                var searcher = new ManagementObjectSearcher(
+                using var searcher = new ManagementObjectSearcher(
                     @"root\WMI",
                     "SELECT InstanceName, " + "VideoOutputTechnology" + " FROM " + "WmiMonitorConnectionParams" + string.Empty);
 
-                foreach (var queryObj in searcher.Get())
+                using var results = searcher.Get();
+                foreach (var queryObj in results)
                 {
                     string[] uid = null;
                     var instance = queryObj.Properties["InstanceName"].Value.ToString();
@@ -889,7 +890,7 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
                         }
                         enumId++;
                     }
-                    frequencies = frequencyCollection.Max(z => z);
+                    frequencies = frequencyCollection.DefaultIfEmpty().Max(z => z);
                     monitorModel.MaximumFrequency = frequencies;
                     monitorModel.MaximumResolution = resolutionMax;
                 }

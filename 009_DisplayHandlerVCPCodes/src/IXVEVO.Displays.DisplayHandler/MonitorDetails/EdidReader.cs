@@ -27,8 +27,9 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
         {
             try
             {
-                var searcher = new ManagementObjectSearcher(@"root\WMI", "SELECT * FROM WmiMonitorDescriptorMethods");
-                foreach (ManagementObject queryObj in searcher.Get())
+                using var searcher = new ManagementObjectSearcher(@"root\WMI", "SELECT * FROM WmiMonitorDescriptorMethods");
+                using var results = searcher.Get();
+                foreach (ManagementObject queryObj in results)
                 {
                     if (!queryObj["InstanceName"].ToString().Contains("&" + displayUid + "_")) continue;
                     var inParams = queryObj.GetMethodParameters("WmiGetMonitorRawEEdidV1Block");

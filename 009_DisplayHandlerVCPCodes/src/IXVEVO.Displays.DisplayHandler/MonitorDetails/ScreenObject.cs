@@ -15,11 +15,11 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
         public Screen ScreenInstance { get; set; }
 
         /// <summary>
-        ///     Gets the screen whose device name the display name starts with (\\.\DISPLAY1 for \\.\DISPLAY1\Monitor0).
+        ///     Gets the screen whose device name is the display name's adapter (\\.\DISPLAY1 for \\.\DISPLAY1\Monitor0, not \\.\DISPLAY10\Monitor0).
         /// </summary>
         public Screen GetMonitor(string displayName)
         {
-            return Screen.AllScreens.FirstOrDefault(screen => displayName.StartsWith(screen.DeviceName, StringComparison.Ordinal));
+            return Screen.AllScreens.FirstOrDefault(screen => (displayName + @"\").StartsWith(screen.DeviceName + @"\", StringComparison.Ordinal));
         }
     }
 }
