@@ -58,6 +58,8 @@ namespace TouchpointProcessInfo.Providers
             }
             catch (Exception ex)
             {
+                // the process exited or denied access: the item is not valid
+                VersionInfo = null;
                 ProcInfoLogHelper.LogExceptionDetails(ex, LogType.ERROR);
             }
         }
