@@ -248,8 +248,9 @@ namespace DataCollectionManager
         {
             try
             {
-                var Mbos = new ManagementObjectSearcher(Strings.DriverQuery());
-                foreach (ManagementObject queryObj in Mbos.Get())
+                using var Mbos = new ManagementObjectSearcher(Strings.DriverQuery());
+                using var results = Mbos.Get();
+                foreach (ManagementObject queryObj in results)
                 {
                     if (queryObj.Properties[Strings.DriverPropertyName()] != null
                         && queryObj.Properties[Strings.DriverPropertyName()].Value != null)
@@ -279,8 +280,9 @@ namespace DataCollectionManager
         {
             try
             {
-                var Mbos = new ManagementObjectSearcher(Strings.ModelQuery());
-                foreach (ManagementBaseObject queryObj in Mbos.Get())
+                using var Mbos = new ManagementObjectSearcher(Strings.ModelQuery());
+                using var results = Mbos.Get();
+                foreach (ManagementBaseObject queryObj in results)
                 {
                     var value = queryObj[Strings.ModelPropertyName()];
                     if (value != null)
@@ -398,10 +400,10 @@ namespace DataCollectionManager
                     WriteReadBuf[1] = 0x01;
 
                     byte[] recvBuf;
-                    if (_wmi.ExecuteWmiMethod(WmiCommandECRead, WmiCommandTypeEC, 2u, SizeOut.SIZE_128, WriteReadBuf, out recvBuf) && recvBuf[0] != WriteBuf[2])
+                    if (!_wmi.ExecuteWmiMethod(WmiCommandECRead, WmiCommandTypeEC, 2u, SizeOut.SIZE_128, WriteReadBuf, out recvBuf) || recvBuf[0] != WriteBuf[2])
                     {
                         sendCommandResult = false;
-                        Logger.Instance.WriteLog(ErrorLevel.Debug, Strings.EcVerifyMismatchLogPrefix() + BitConverter.ToString(WriteBuf, 0, 3) + Strings.EcVerifyMismatchLogSeparator() + BitConverter.ToString(recvBuf, 0, 1));
+                        Logger.Instance.WriteLog(ErrorLevel.Debug, Strings.EcVerifyMismatchLogPrefix() + BitConverter.ToString(WriteBuf, 0, 3) + Strings.EcVerifyMismatchLogSeparator() + (recvBuf == null ? string.Empty : BitConverter.ToString(recvBuf, 0, 1)));
                         break;
                     }
                     if (sendCommandResult)
@@ -622,7 +624,7 @@ namespace DataCollectionManager
             {
                 Logger.Instance.WriteLog(ErrorLevel.Error, Strings.ECStartCheckFailedLog());
             }
-            ECStartCheckTimer.Stop();
+            ((Timer)sender).Stop();
         }
 
         private void OnPowerModeChangedCheckTimerTick(object sender, ElapsedEventArgs e)

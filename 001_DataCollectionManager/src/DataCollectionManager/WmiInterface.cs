@@ -19,20 +19,22 @@ namespace DataCollectionManager
             try
             {
                 var scope = new ManagementScope(Strings.WmiNamespace());
-                var searcher = new ManagementObjectSearcher(scope, new ObjectQuery(Strings.BiosInterfaceQuery()));
-                foreach (ManagementObject biosInterface in searcher.Get())
+                using var searcher = new ManagementObjectSearcher(scope, new ObjectQuery(Strings.BiosInterfaceQuery()));
+                using var results = searcher.Get();
+                foreach (ManagementObject biosInterface in results)
                 {
                     var methodName = Strings.BiosMethodPrefix() + ((uint)sizeOut).ToString();
-                    var dataIn = new ManagementClass(Strings.BiosDataInClass()).CreateInstance();
+                    using var dataInClass = new ManagementClass(Strings.BiosDataInClass());
+                    using var dataIn = dataInClass.CreateInstance();
                     dataIn[Strings.BiosSignPropertyName()] = Encoding.ASCII.GetBytes(Strings.BiosSign());
                     dataIn[Strings.BiosCommandPropertyName()] = command;
                     dataIn[Strings.BiosCommandTypePropertyName()] = commandType;
                     dataIn[Strings.BiosSizePropertyName()] = size;
                     dataIn[Strings.BiosDataInPropertyName()] = inData;
-                    var inParams = biosInterface.GetMethodParameters(methodName);
+                    using var inParams = biosInterface.GetMethodParameters(methodName);
                     inParams[Strings.BiosInParameterName()] = dataIn;
-                    var result = biosInterface.InvokeMethod(methodName, inParams, null);
-                    var dataOut = (ManagementBaseObject)result[Strings.BiosOutParameterName()];
+                    using var result = biosInterface.InvokeMethod(methodName, inParams, null);
+                    using var dataOut = (ManagementBaseObject)result[Strings.BiosOutParameterName()];
                     var returnCode = Convert.ToUInt32(dataOut[Strings.BiosReturnCodePropertyName()]);
                     if (returnCode != 0)
                     {
