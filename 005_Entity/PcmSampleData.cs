@@ -2,8 +2,6 @@ using System;
 
 namespace PCM.Context.Entity
 {
-    // PcmSampleData.cs
-
     public class PcmSampleData
     {
         public string SchemaVersion { get; set; }
