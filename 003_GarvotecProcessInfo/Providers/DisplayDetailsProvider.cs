@@ -10,7 +10,7 @@ namespace TouchpointProcessInfo.Providers
 {
     class DisplayDetailsProvider : IProcessInfoProvider, IFilterProcessInfo<DisplayDetailsData>
     {
-        List<IXVEVO.TouchpointAnalyticsClient.Commons.Objects.DisplayDetailsData> displaydetailsDataList = new List<DisplayDetailsData>();
+        List<DisplayDetailsData> displaydetailsDataList = new List<DisplayDetailsData>();
         public void AddAttribute(string key, object value)
         {
             
@@ -94,7 +94,7 @@ namespace TouchpointProcessInfo.Providers
                 displayDetails.MaximumFrequency = monitor.MaximumFrequency;
                 try
                 {
-                    var additionalValues = (Dictionary<IXVEVO.Displays.DisplayHandler.Enumerator.CommandID, object>)monitor.AdditionalValues;
+                    var additionalValues = monitor.AdditionalValues;
                     displayDetails.Brightness = GetAdditionalValue<int>(additionalValues, IXVEVO.Displays.DisplayHandler.Enumerator.CommandID.Brightness);
                     displayDetails.InputSource = GetAdditionalValue<string>(additionalValues, IXVEVO.Displays.DisplayHandler.Enumerator.CommandID.InputSource);
                     displayDetails.BacklightHours = GetAdditionalValue<int>(additionalValues, IXVEVO.Displays.DisplayHandler.Enumerator.CommandID.BacklightHours);

@@ -66,8 +66,7 @@ namespace TouchpointProcessInfo.Providers
 
         public string GetId()
         {
-            var id =  $"{Id}-{ProcessName.ToLower()}-{StartTime.ToString()}";
-            return id;
+            return $"{Id}-{ProcessName.ToLower()}-{StartTime.ToString()}";
         }
 
     }

@@ -33,8 +33,6 @@ namespace TouchpointProcessInfo.Providers
         /// </summary>
         public int Run(ISettings settings)
         {
-            string DisplayName = string.Empty;
-
             try
             {
                 XmlSerializer deserializer = new XmlSerializer(typeof(List<WinStoreAppsInstallData>));
@@ -49,10 +47,9 @@ namespace TouchpointProcessInfo.Providers
                         int success = SHLoadIndirectString(winStoreAppsData.ResourceString, sb, sb.Capacity, IntPtr.Zero);
                         if (success == 0)
                         {
-                            DisplayName = Convert.ToString(sb);
                             WinStoreAppsInstallData winStoreAppsData1 = new WinStoreAppsInstallData();
                             
-                            winStoreAppsData1.DisplayName = DisplayName;
+                            winStoreAppsData1.DisplayName = Convert.ToString(sb);
                             winStoreAppsData1.Index = winStoreAppsData.Index;
                             winStoreAppsData1.ResourceString = winStoreAppsData.ResourceString;
                             
