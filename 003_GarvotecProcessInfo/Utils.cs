@@ -63,10 +63,10 @@ namespace TouchpointProcessInfo
         /// <summary>
         /// CPU usage in percent of all cores between two snapshots of a process
         /// </summary>
-        public static double CalculateCPU(ResourceUsageInfoData2 r1, ResourceUsageInfoData2 r2)
+        public static double CalculateCPU(ResourceUsageInfoData2 first, ResourceUsageInfoData2 second)
         {
-            double cpuMs = (r2.TotalProcessorTime - r1.TotalProcessorTime).TotalMilliseconds;
-            double elapsedMs = (r2.RecordTime - r1.RecordTime).TotalMilliseconds;
+            double cpuMs = (second.TotalProcessorTime - first.TotalProcessorTime).TotalMilliseconds;
+            double elapsedMs = (second.RecordTime - first.RecordTime).TotalMilliseconds;
             return cpuMs / (elapsedMs * Environment.ProcessorCount) * 100;
         }
 

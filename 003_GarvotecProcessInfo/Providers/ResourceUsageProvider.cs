@@ -172,24 +172,24 @@ namespace TouchpointProcessInfo.Providers
             {
                 if (m_isSecondExecution == false)
                 {
-                    var r1 = new ResourceUsageInfoData2(p, false);
-                    if(r1.VersionInfo == null)
+                    var first = new ResourceUsageInfoData2(p, false);
+                    if(first.VersionInfo == null)
                     {
                         return null;
                     }
-                    return r1;
+                    return first;
                     
                 }
                 else
                 {
-                    var r2 = new ResourceUsageInfoData2(p,true);
+                    var second = new ResourceUsageInfoData2(p,true);
                     
-                    ResourceUsageInfoData2 r1 = null;
+                    ResourceUsageInfoData2 first = null;
 
-                    if (m_processesDict.TryGetValue(r2.GetId(), out r1))
+                    if (m_processesDict.TryGetValue(second.GetId(), out first))
                     {
-                        r1.CPUUsage = Utils.CalculateCPU(r1, r2);
-                        m_processInfoList.Apps.Add(r1);
+                        first.CPUUsage = Utils.CalculateCPU(first, second);
+                        m_processInfoList.Apps.Add(first);
                     }
                 }
                 return null;

@@ -44,20 +44,20 @@ namespace TouchpointProcessInfo.Providers
                     foreach (WinStoreAppsInstallData winStoreAppsData in winStoreAppsInstallDataList)
                     {
                         StringBuilder sb = new StringBuilder(2048);
-                        int success = SHLoadIndirectString(winStoreAppsData.ResourceString, sb, sb.Capacity, IntPtr.Zero);
-                        if (success == 0)
+                        int hresult = SHLoadIndirectString(winStoreAppsData.ResourceString, sb, sb.Capacity, IntPtr.Zero);
+                        if (hresult == 0)
                         {
-                            WinStoreAppsInstallData winStoreAppsData1 = new WinStoreAppsInstallData();
+                            WinStoreAppsInstallData resolvedAppData = new WinStoreAppsInstallData();
                             
-                            winStoreAppsData1.DisplayName = Convert.ToString(sb);
-                            winStoreAppsData1.Index = winStoreAppsData.Index;
-                            winStoreAppsData1.ResourceString = winStoreAppsData.ResourceString;
+                            resolvedAppData.DisplayName = Convert.ToString(sb);
+                            resolvedAppData.Index = winStoreAppsData.Index;
+                            resolvedAppData.ResourceString = winStoreAppsData.ResourceString;
                             
                             if (m_winStoreAppsDataList == null)
                             {
                                 m_winStoreAppsDataList = new List<WinStoreAppsInstallData>();
                             }
-                            m_winStoreAppsDataList.Add(winStoreAppsData1);
+                            m_winStoreAppsDataList.Add(resolvedAppData);
                         }
                     }
                     return 0;
