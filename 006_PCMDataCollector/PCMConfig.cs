@@ -11,25 +11,23 @@ namespace PCMDataCollector
         /// <returns>List of offset/value configuration entries.</returns>
         public static List<ECPM1Config> GetStartConfig()
         {
-            List<ECPM1Config> AOAC3Config = new List<ECPM1Config>
+            return new List<ECPM1Config>
             {
                 new ECPM1Config{ offset = 0xA,  value = 0x0},
                 new ECPM1Config{ offset = 0xB,  value = 0x1}
             };
-            return AOAC3Config;
         }
 
 
         public static List<ECPM1Config> GetSamplingConfig(uint frequency)
         {
-            List<ECPM1Config> samplingConfig = new List<ECPM1Config>
+            return new List<ECPM1Config>
             {
                 new ECPM1Config{ offset = 0xA,  value = 0x1},
                 new ECPM1Config{ offset = 0xB,  value = 0x0},
                 new ECPM1Config{ offset = 0xA,  value = 0x2},
                 new ECPM1Config{ offset = 0xB,  value = (uint)(frequency > 0 ? frequency - 1: 0)},
             };
-            return samplingConfig;
         }
 
         /// <summary>
@@ -38,12 +36,11 @@ namespace PCMDataCollector
         /// <returns>List of offset/value configuration entries.</returns>
         public static List<ECPM1Config> GetStopConfig()
         {
-            List<ECPM1Config> PSConfig = new List<ECPM1Config>
+            return new List<ECPM1Config>
             {
                 new ECPM1Config{ offset = 0xA,  value = 0x0},
                 new ECPM1Config{ offset = 0xB,  value = 0x0}
             };
-            return PSConfig;
         }
     }
 }
