@@ -26,7 +26,7 @@ namespace PCMDataCollector
                 new ECPM1Config{ offset = 0xA,  value = 0x1},
                 new ECPM1Config{ offset = 0xB,  value = 0x0},
                 new ECPM1Config{ offset = 0xA,  value = 0x2},
-                new ECPM1Config{ offset = 0xB,  value = (uint)(frequency > 0 ? frequency - 1: 0)},
+                new ECPM1Config{ offset = 0xB,  value = frequency > 0 ? frequency - 1: 0},
             };
         }
 

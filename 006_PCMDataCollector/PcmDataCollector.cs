@@ -78,7 +78,7 @@ namespace PCMDataCollector
                 IDateTimeProvider dateTimeProvider = new DateTimeProvider();
                 int tYear = ResolveYear(dateTimeProvider, tMonth, tDay);
 
-                DateTime dataTime = new DateTime(Convert.ToInt32(tYear), tMonth, tDay, tHour, tMinute, tSecond, DateTimeKind.Unspecified);
+                DateTime dataTime = new DateTime(tYear, tMonth, tDay, tHour, tMinute, tSecond, DateTimeKind.Unspecified);
 
                 // Get Power
                 BitArray powerArray = new BitArray(power);
