@@ -68,7 +68,6 @@ namespace PCMDataCollector
                 BitArray metricsBitArray = new BitArray(metrics);
                 int reserved = GetNumber(metricsBitArray, 28, 31);
                 PowerState powerState = (PowerState)GetNumber(metricsBitArray, 26, 27);  // 00:Timer events, 01: resume, 10: workload/connect, 11: suspend
-                DataType dType = dataType;// 00: DC; 01: AC; 10: Battery
                 int tMonth = GetNumber(metricsBitArray, 22, 25);
                 int tDay = GetNumber(metricsBitArray, 17, 21);
                 int tHour = GetNumber(metricsBitArray, 12, 16);
@@ -97,7 +96,7 @@ namespace PCMDataCollector
                 ele = new PcmDataElement()
                 {
                     SchemaVersion = PCMDataConstants.schemaVersion,
-                    TelemetryType = dType.ToString(),
+                    TelemetryType = dataType.ToString(),
                     PowerState = powerState.ToString(),
                     Bus = bus,
                     Current = currents,
