@@ -116,7 +116,7 @@ namespace PCMDataCollector
 
         public List<IDataElement> InsertDataSync(IEnumerable<IDataElement> dataElements)
         {
-            List<IDataElement> returnElements = new List<IDataElement>(); ;
+            List<IDataElement> returnElements = new List<IDataElement>();
             List<IDataElement> queryElements = new List<IDataElement>();
             List<PcmSampleData> newSampleDataList = new List<PcmSampleData>();
             var timeList = dataElements.Select(sampleTime => ((PcmDataElement)sampleTime).SampleTime).ToList();
