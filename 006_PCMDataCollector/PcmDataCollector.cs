@@ -55,13 +55,13 @@ namespace PCMDataCollector
             {
                 //access data
                 byte[] metrics = new byte[4];
-                byte[] power = new byte[4];
-                byte[] duration = new byte[4];
+                byte[] durationBytes = new byte[4];
+                byte[] voltageCurrent = new byte[4];
                 for (int index = 0; index < 4; index++)
                 {
                     metrics[index] = contentBlock[index];
-                    power[index] = contentBlock[4 + index];
-                    duration[3 - index] = contentBlock[8 + index];
+                    durationBytes[index] = contentBlock[4 + index];
+                    voltageCurrent[3 - index] = contentBlock[8 + index];
                 }
 
                 // Get pmData metrics
@@ -79,14 +79,14 @@ namespace PCMDataCollector
 
                 DateTime dataTime = new DateTime(tYear, tMonth, tDay, tHour, tMinute, tSecond, DateTimeKind.Unspecified);
 
-                // Get Power
-                BitArray powerArray = new BitArray(power);
-                long isDuration = GetNumber(powerArray, 0, 31);
+                // Get Duration
+                BitArray durationArray = new BitArray(durationBytes);
+                long duration = GetNumber(durationArray, 0, 31);
 
                 // Get p4 metrics
-                BitArray durationArray = new BitArray(duration);
-                int voltage = GetNumber(durationArray, 16, 31); //mV
-                int current = GetNumber(durationArray, 0, 15);  //mA 
+                BitArray voltageCurrentArray = new BitArray(voltageCurrent);
+                int voltage = GetNumber(voltageCurrentArray, 16, 31); //mV
+                int current = GetNumber(voltageCurrentArray, 0, 15);  //mA 
                 double busScale = Math.Round((1 * 0.001), 3, MidpointRounding.AwayFromZero);
                 double currentScale = Math.Round((1 * 0.001), 3, MidpointRounding.AwayFromZero);
                 double bus = Math.Round((busScale * voltage), 3, MidpointRounding.AwayFromZero);
@@ -101,7 +101,7 @@ namespace PCMDataCollector
                     Bus = bus,
                     Current = currents,
                     Power = pwrs,
-                    Duration = isDuration,
+                    Duration = duration,
                     SampleTime = dataTime,
                     TimeZone = ts.Hours,
                     CollectFrequency = ecSamplingRate
