@@ -156,8 +156,8 @@ namespace PCMDataCollector
 
                 if (newSampleDataList.Count > 0)
                 {
-                    var latestOldRecoredst = newSampleDataList.OrderByDescending(a =>a.SampleTime).Select(d => d.SampleTime).FirstOrDefault();
-                    pcmSampleDataRepository.RecyclePcmSampleData(latestOldRecoredst);// capacity control
+                    var latestSampleTime = newSampleDataList.OrderByDescending(a =>a.SampleTime).Select(d => d.SampleTime).FirstOrDefault();
+                    pcmSampleDataRepository.RecyclePcmSampleData(latestSampleTime);// capacity control
                     pcmSampleDataRepository.BulkInsertPcmSampleData(newSampleDataList);
                     var minNewLocalTime = newSampleDataList[0].SampleTime;
                     var maxNewLocalTime = newSampleDataList[newSampleDataList.Count - 1].SampleTime;
