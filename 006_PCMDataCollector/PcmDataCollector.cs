@@ -14,7 +14,7 @@ namespace PCMDataCollector
         private IPcmSampleDataRepository pcmSampleDataRepository;
         public Func<List<ECPM1Config>, bool> ExecuteECPM1WriteWMI;
 
-        private const uint QUERY_TIME_RANGE_HOURS = 290;
+        private const uint MAX_QUERIED_RECORDS = 290;
 
         public uint ecSamplingRate = 60;
         public bool isStarted
@@ -206,7 +206,7 @@ namespace PCMDataCollector
                 Logger.Instance.WriteLog(ErrorLevel.Error, Constants.FAILED_INSERT + ex.Message);
                 return null;
             }
-            if (queryElements.Count > QUERY_TIME_RANGE_HOURS)
+            if (queryElements.Count > MAX_QUERIED_RECORDS)
                 return returnElements;
             else
                 return queryElements;
