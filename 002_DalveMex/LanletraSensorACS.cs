@@ -288,7 +288,7 @@ namespace DalveMex
                     {
                         if ((CSDOffsetValidFlag & 0x1) != 0)//offset0
                         {
-                            sAsl_ACSCustomData.uiACS_Custom_Offset0Version =(uint) Offest0Version;
+                            sAsl_ACSCustomData.uiACS_Custom_Offset0Version = Offest0Version;
                             if (Offest0Version == 1)
                             {
                                 sAsl_ACSCustomData.sACS_Custom_Offset0DataV1.uiSerialNrHigh = sAsl_ACSCustomOffset0DataV1.uiSerialNrHigh;

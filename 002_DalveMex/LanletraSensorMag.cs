@@ -90,7 +90,7 @@ namespace DalveMex
                     DefaultData.uiMag_Default_DirectionalAccuracy = uiDirectionalAccuracy;
                     stArgIn.uiSensorIdx = (uint)SENSOR_IDX.MAG_SENSOR_IDX;
                     stArgIn.uiSensorSubIdx = (uint)MAG_SUB_IDX.MAG_DEFAULT_SENSOR_IDX;
-                    stArgOut.uiBufferData = (void*)&DefaultData;
+                    stArgOut.uiBufferData = &DefaultData;
                     stArgOut.uiLength = (uint)sizeof(ASL_MagDefaultData);
                     LanletraSensorSupportFunc.cbFunOnEvent(&stArgIn, &stArgOut);
                     LanletraSensorSupportFunc.LanletraLogDebugMessage("OnDefaultMagReadingChanged: Callback Done.\n",LanletraSensorSupportFunc.fptrLog);
@@ -167,7 +167,7 @@ namespace DalveMex
                     RotVectorData.iMag_RotVector_RotationAngle = iRotationAngle;
                     stArgIn.uiSensorIdx = (uint)SENSOR_IDX.MAG_SENSOR_IDX;
                     stArgIn.uiSensorSubIdx = (uint)MAG_SUB_IDX.MAG_ROT_VECTOR_IDX;
-                    stArgOut.uiBufferData = (void*)&RotVectorData;
+                    stArgOut.uiBufferData = &RotVectorData;
                     stArgOut.uiLength = (uint)sizeof(ASL_MagRotVectorData);
                     LanletraSensorSupportFunc.cbFunOnEvent(&stArgIn, &stArgOut);
                     LanletraSensorSupportFunc.LanletraLogDebugMessage("OnRotVectorMagReadingChanged: Callback Done.\n",LanletraSensorSupportFunc.fptrLog);
@@ -262,7 +262,7 @@ namespace DalveMex
                     DefCustData.uiMag_RawCustom_CalibStatus = uiCalibStatus;
                     stArgIn.uiSensorIdx = (uint)SENSOR_IDX.MAG_SENSOR_IDX;
                     stArgIn.uiSensorSubIdx = (uint)MAG_SUB_IDX.MAG_RAW_CUSTOM_IDX;
-                    stArgOut.uiBufferData = (void*)&DefCustData;
+                    stArgOut.uiBufferData = &DefCustData;
                     stArgOut.uiLength = (uint)sizeof(ASL_MagRawCustomData);
                     LanletraSensorSupportFunc.cbFunOnEvent(&stArgIn, &stArgOut);
                     LanletraSensorSupportFunc.LanletraLogDebugMessage("OnRawCustomMagReadingChanged: Callback Done.\n",LanletraSensorSupportFunc.fptrLog);
@@ -332,7 +332,7 @@ namespace DalveMex
                     CompassData.fMag_Compass_TrueNorth = fTrueNorth;
                     stArgIn.uiSensorIdx = (uint)SENSOR_IDX.MAG_SENSOR_IDX;
                     stArgIn.uiSensorSubIdx = (uint)MAG_SUB_IDX.MAG_COMPASS_IDX;
-                    stArgOut.uiBufferData = (void*)&CompassData;
+                    stArgOut.uiBufferData = &CompassData;
                     stArgOut.uiLength = (uint)sizeof(ASL_MagCompassData);
                     LanletraSensorSupportFunc.cbFunOnEvent(&stArgIn, &stArgOut);
                     LanletraSensorSupportFunc.LanletraLogDebugMessage("OnCompassMagReadingChanged: Callback Done.\n",LanletraSensorSupportFunc.fptrLog);

@@ -281,7 +281,7 @@ namespace DalveMex
                     
                     stInArg.uiSensorIdx = (uint)ASL_INT_SENSOR_IDX.ASL_INT_PRX;
                     stInArg.uiSensorSubIdx = (uint)ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_DEFAULT;
-                    stOutArg.uiBufferData = (void*)&stPRXCustomDefaultData;
+                    stOutArg.uiBufferData = &stPRXCustomDefaultData;
                     stOutArg.uiLength = (uint)sizeof(ASL_PRXCustomDefaultData);
 
                     LanletraSensorSupportFunc.cbFunOnEvent(&stInArg, &stOutArg);
@@ -1004,7 +1004,7 @@ namespace DalveMex
             {
                 fixed (void* pSensorCategoryData = &sPRXRecorderData)
                 {
-                    System.Buffer.MemoryCopy(pSensorCategoryData, (void*)mtStOutArg.uiBufferData, sizeof(ASL_PRXRecorderData), sizeof(ASL_PRXRecorderData));
+                    System.Buffer.MemoryCopy(pSensorCategoryData, mtStOutArg.uiBufferData, sizeof(ASL_PRXRecorderData), sizeof(ASL_PRXRecorderData));
                     mtStOutArg.uiLength = (uint)sizeof(ASL_PRXRecorderData);
                 }
             }
@@ -1015,7 +1015,7 @@ namespace DalveMex
             {
                 fixed (void* pSensorCategoryData = &sPRXFaceInformation)
                 {
-                    System.Buffer.MemoryCopy(pSensorCategoryData, (void*)mtStOutArg.uiBufferData, sizeof(ASL_PRXFaceInfo), sizeof(ASL_PRXFaceInfo));
+                    System.Buffer.MemoryCopy(pSensorCategoryData, mtStOutArg.uiBufferData, sizeof(ASL_PRXFaceInfo), sizeof(ASL_PRXFaceInfo));
                     mtStOutArg.uiLength = (uint)sizeof(ASL_PRXFaceInfo);
                 }
             }
@@ -1026,7 +1026,7 @@ namespace DalveMex
             {
                 fixed (void* pSensorCategoryData = &sPRXGesturePostureInfo)
                 {
-                    System.Buffer.MemoryCopy(pSensorCategoryData, (void*)mtStOutArg.uiBufferData, sizeof(ASL_PRXGesturePostureInfo), sizeof(ASL_PRXGesturePostureInfo));
+                    System.Buffer.MemoryCopy(pSensorCategoryData, mtStOutArg.uiBufferData, sizeof(ASL_PRXGesturePostureInfo), sizeof(ASL_PRXGesturePostureInfo));
                     mtStOutArg.uiLength = (uint)sizeof(ASL_PRXGesturePostureInfo);
                 }
             }

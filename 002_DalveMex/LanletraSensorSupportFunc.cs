@@ -157,7 +157,7 @@ namespace DalveMex
             {
                 LanletraLogDebugMessage("LanletraLibEnableSensor: Before Enabling, uiIsAccelEnabled:0x" + uiIsAccelEnabled.ToString("X") + "\n", fptrLog);
                 eStatus = (ASL_STATUS)LanletraSensorAccel.LanletraEnableAccel(pInArg);
-                if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                 {
                     uiIsAccelEnabled = uiIsAccelEnabled | (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
@@ -167,7 +167,7 @@ namespace DalveMex
             {
                 LanletraLogDebugMessage("LanletraLibEnableSensor: Before Enabling, uiIsGyroEnabled:0x" + uiIsGyroEnabled.ToString("X") + "\n", fptrLog);
                 eStatus = (ASL_STATUS)LanletraSensorGyro.LanletraEnableGyro(pInArg);
-                if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                 {
                     uiIsGyroEnabled = uiIsGyroEnabled | (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
@@ -177,7 +177,7 @@ namespace DalveMex
             {
                 LanletraLogDebugMessage("LanletraLibEnableSensor: Before Enabling, uiIsMagEnabled:0x" + uiIsMagEnabled.ToString("X") + "\n", fptrLog);
                 eStatus = (ASL_STATUS)LanletraSensorMag.LanletraEnableMag(pInArg);
-                if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                 {
                     uiIsMagEnabled = uiIsMagEnabled | (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
@@ -187,7 +187,7 @@ namespace DalveMex
             {
                 LanletraLogDebugMessage("LanletraLibEnableSensor: Before Enabling, uiIsSRAEnabled:0x" + uiIsSRAEnabled.ToString("X") + "\n", fptrLog);
                 eStatus = (ASL_STATUS)LanletraSensorSRA.LanletraEnableSRA(pInArg);
-                if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                 {
                     uiIsSRAEnabled = uiIsSRAEnabled | (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
@@ -197,7 +197,7 @@ namespace DalveMex
             {
                 LanletraLogDebugMessage("LanletraLibEnableSensor: Before Enabling, uiIsACSEnabled:0x" + uiIsACSEnabled.ToString("X") + "\n", fptrLog);
                 eStatus = (ASL_STATUS)LanletraSensorACS.LanletraEnableACS(pInArg);
-                if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                 {
                     uiIsACSEnabled = uiIsACSEnabled | (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
@@ -207,7 +207,7 @@ namespace DalveMex
             {
                 LanletraLogDebugMessage("LanletraLibEnableSensor: Before Enabling, uiIsProximityEnabled:0x" + uiIsProximityEnabled.ToString("X") + "\n", fptrLog);
                 eStatus = (ASL_STATUS)LanletraSensorProximity.LanletraEnablePRX(pInArg);
-                if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                 {
                     uiIsProximityEnabled = uiIsProximityEnabled | (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
@@ -217,7 +217,7 @@ namespace DalveMex
             {
                 LanletraLogDebugMessage("LanletraLibEnableSensor: Before Enabling, uiIsGyro2Enabled:0x" + uiIsGyro2Enabled.ToString("X") + "\n", fptrLog);
                 eStatus = (ASL_STATUS)LanletraSensorGyro2.LanletraEnableGyro2(pInArg);
-                if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                 {
                     uiIsGyro2Enabled = uiIsGyro2Enabled | (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
@@ -227,7 +227,7 @@ namespace DalveMex
             {
                 LanletraLogDebugMessage("LanletraLibEnableSensor: Before Enabling, uiIsVirtualCustomEnabled:0x" + uiIsVirtualCustomEnabled.ToString("X") + "\n", fptrLog);
                 eStatus = (ASL_STATUS)LanletraSensorVirtualCustom.LanletraEnableVirtualCustom(pInArg);
-                if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                 {
                     uiIsVirtualCustomEnabled = uiIsVirtualCustomEnabled | (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
@@ -267,7 +267,7 @@ namespace DalveMex
                     LanletraLogDebugMessage("LanletraLibGetSensorData: Output buffer is NOT null\n", fptrLog);
                 }
                 /* Get the data */
-                if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                 {
                     eStatus = (ASL_STATUS)LanletraSensorProximity.LanletraGetDataPRX(pInArg, pOutArg);
                 }
@@ -292,7 +292,7 @@ namespace DalveMex
                     return (uint)eStatus;
                 }
                 eStatus = (ASL_STATUS)LanletraSensorAccel.LanletraDisableAccel(pInArg);
-                if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                 {
                     uiIsAccelEnabled = uiIsAccelEnabled ^ (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
@@ -306,7 +306,7 @@ namespace DalveMex
                     return (uint)eStatus;
                 }
                 eStatus =(ASL_STATUS) LanletraSensorGyro.LanletraDisableGyro(pInArg);
-                if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                 {
                     uiIsGyroEnabled = uiIsGyroEnabled ^ (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
@@ -320,7 +320,7 @@ namespace DalveMex
                     return (uint)eStatus;
                 }
                 eStatus = (ASL_STATUS)LanletraSensorMag.LanletraDisableMag(pInArg);
-                if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                 {
                     uiIsMagEnabled = uiIsMagEnabled ^ (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
@@ -335,7 +335,7 @@ namespace DalveMex
                 }
 
                 eStatus = (ASL_STATUS)LanletraSensorSRA.LanletraDisableSRA(pInArg);
-                if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                 {
                     uiIsSRAEnabled = uiIsSRAEnabled ^ (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
@@ -350,7 +350,7 @@ namespace DalveMex
                 }
 
                 eStatus = (ASL_STATUS)LanletraSensorACS.LanletraDisableACS(pInArg);
-                if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                 {
                     uiIsACSEnabled = uiIsACSEnabled ^ (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
@@ -365,7 +365,7 @@ namespace DalveMex
                 }
 
                 eStatus = (ASL_STATUS)LanletraSensorProximity.LanletraDisablePRX(pInArg);
-                if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                 {
                     uiIsProximityEnabled = uiIsProximityEnabled ^ (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
@@ -379,7 +379,7 @@ namespace DalveMex
                     return (uint)eStatus;
                 }
                 eStatus = (ASL_STATUS)LanletraSensorGyro2.LanletraDisableGyro2(pInArg);
-                if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                 {
                     uiIsGyro2Enabled = uiIsGyro2Enabled ^ (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
@@ -393,7 +393,7 @@ namespace DalveMex
                     return (uint)eStatus;
                 }
                 eStatus = (ASL_STATUS)LanletraSensorVirtualCustom.LanletraDisableVirtualCustom(pInArg);
-                if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                 {
                     uiIsVirtualCustomEnabled = uiIsVirtualCustomEnabled ^ (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
@@ -421,7 +421,7 @@ namespace DalveMex
                 {
                     sInArg.uiSensorSubIdx = 0;
                     eStatus = (ASL_STATUS)LanletraSensorAccel.LanletraDisableAccel(&sInArg);
-                    if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                    if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                     {
                         uiIsAccelEnabled = uiIsAccelEnabled ^ (uint)(1 << (int)sInArg.uiSensorSubIdx);
                     }
@@ -430,7 +430,7 @@ namespace DalveMex
                 {
                     sInArg.uiSensorSubIdx = 1;
                     eStatus =(ASL_STATUS) LanletraSensorAccel.LanletraDisableAccel(&sInArg);
-                    if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                    if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                     {
                         uiIsAccelEnabled = uiIsAccelEnabled ^ (uint)(1 << (int)sInArg.uiSensorSubIdx);
                     }
@@ -439,7 +439,7 @@ namespace DalveMex
                 {
                     sInArg.uiSensorSubIdx = 2;
                     eStatus = (ASL_STATUS)LanletraSensorAccel.LanletraDisableAccel(&sInArg);
-                    if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                    if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                     {
                         uiIsAccelEnabled = uiIsAccelEnabled ^ (uint)(1 << (int)sInArg.uiSensorSubIdx);
                     }
@@ -454,7 +454,7 @@ namespace DalveMex
                 {
                     sInArg.uiSensorSubIdx = 0;
                     eStatus = (ASL_STATUS)LanletraSensorGyro.LanletraDisableGyro(&sInArg);
-                    if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                    if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                     {
                         uiIsGyroEnabled = uiIsGyroEnabled ^ (uint)(1 << (int)sInArg.uiSensorSubIdx);
                     }
@@ -469,7 +469,7 @@ namespace DalveMex
                 {
                     sInArg.uiSensorSubIdx = 0;
                     eStatus = (ASL_STATUS)LanletraSensorMag.LanletraDisableMag(&sInArg);
-                    if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                    if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                     {
                         uiIsMagEnabled = uiIsMagEnabled ^ (uint)(1 << (int)sInArg.uiSensorSubIdx);
                     }
@@ -478,7 +478,7 @@ namespace DalveMex
                 {
                     sInArg.uiSensorSubIdx = 1;
                     eStatus = (ASL_STATUS)LanletraSensorMag.LanletraDisableMag(&sInArg);
-                    if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                    if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                     {
                         uiIsMagEnabled = uiIsMagEnabled ^ (uint)(1 << (int)sInArg.uiSensorSubIdx);
                     }
@@ -487,7 +487,7 @@ namespace DalveMex
                 {
                     sInArg.uiSensorSubIdx = 2;
                     eStatus = (ASL_STATUS)LanletraSensorMag.LanletraDisableMag(&sInArg);
-                    if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                    if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                     {
                         uiIsMagEnabled = uiIsMagEnabled ^ (uint)(1 << (int)sInArg.uiSensorSubIdx);
                     }
@@ -496,7 +496,7 @@ namespace DalveMex
                 {
                     sInArg.uiSensorSubIdx = 3;
                     eStatus = (ASL_STATUS)LanletraSensorMag.LanletraDisableMag(&sInArg);
-                    if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                    if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                     {
                         uiIsMagEnabled = uiIsMagEnabled ^ (uint)(1 << (int)sInArg.uiSensorSubIdx);
                     }
@@ -511,7 +511,7 @@ namespace DalveMex
                 {
                     sInArg.uiSensorSubIdx = 0;
                     eStatus = (ASL_STATUS)LanletraSensorSRA.LanletraDisableSRA(&sInArg);
-                    if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                    if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                     {
                         uiIsSRAEnabled = uiIsSRAEnabled ^ (uint)(1 << (int)sInArg.uiSensorSubIdx);
                     }
@@ -526,7 +526,7 @@ namespace DalveMex
                 {
                     sInArg.uiSensorSubIdx = 0;
                     eStatus = (ASL_STATUS)LanletraSensorACS.LanletraDisableACS(&sInArg);
-                    if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                    if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                     {
                         uiIsACSEnabled = uiIsACSEnabled ^ (uint)(1 << (int)sInArg.uiSensorSubIdx);
                     }
@@ -535,7 +535,7 @@ namespace DalveMex
                 {
                     sInArg.uiSensorSubIdx = 1;
                     eStatus = (ASL_STATUS)LanletraSensorACS.LanletraDisableACS(&sInArg);
-                    if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                    if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                     {
                         uiIsACSEnabled = uiIsACSEnabled ^ (uint)(1 << (int)sInArg.uiSensorSubIdx);
                     }
@@ -550,7 +550,7 @@ namespace DalveMex
                 {
                     sInArg.uiSensorSubIdx = 0;
                     eStatus = (ASL_STATUS)LanletraSensorProximity.LanletraDisablePRX(&sInArg);
-                    if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                    if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                     {
                         uiIsProximityEnabled = uiIsProximityEnabled ^ (uint)(1 << (int)sInArg.uiSensorSubIdx);
                     }
@@ -559,7 +559,7 @@ namespace DalveMex
                 {
                     sInArg.uiSensorSubIdx = 1;
                     eStatus = (ASL_STATUS)LanletraSensorProximity.LanletraDisablePRX(&sInArg);
-                    if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                    if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                     {
                         uiIsProximityEnabled = uiIsProximityEnabled ^ (uint)(1 << (int)sInArg.uiSensorSubIdx);
                     }
@@ -568,7 +568,7 @@ namespace DalveMex
                 {
                     sInArg.uiSensorSubIdx = 2;
                     eStatus = (ASL_STATUS)LanletraSensorProximity.LanletraDisablePRX(&sInArg);
-                    if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                    if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                     {
                         uiIsProximityEnabled = uiIsProximityEnabled ^ (uint)(1 << (int)sInArg.uiSensorSubIdx);
                     }
@@ -577,7 +577,7 @@ namespace DalveMex
                 {
                     sInArg.uiSensorSubIdx = 3;
                     eStatus = (ASL_STATUS)LanletraSensorProximity.LanletraDisablePRX(&sInArg);
-                    if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                    if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                     {
                         uiIsProximityEnabled = uiIsProximityEnabled ^ (uint)(1 << (int)sInArg.uiSensorSubIdx);
                     }
@@ -586,7 +586,7 @@ namespace DalveMex
                 {
                     sInArg.uiSensorSubIdx = 4;
                     eStatus = (ASL_STATUS)LanletraSensorProximity.LanletraDisablePRX(&sInArg);
-                    if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                    if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                     {
                         uiIsProximityEnabled = uiIsProximityEnabled ^ (uint)(1 << (int)sInArg.uiSensorSubIdx);
                     }
@@ -601,7 +601,7 @@ namespace DalveMex
                 {
                     sInArg.uiSensorSubIdx = 0;
                     eStatus = (ASL_STATUS)LanletraSensorGyro2.LanletraDisableGyro2(&sInArg);
-                    if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                    if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                     {
                         uiIsGyro2Enabled = uiIsGyro2Enabled ^ (uint)(1 << (int)sInArg.uiSensorSubIdx);
                     }
@@ -617,7 +617,7 @@ namespace DalveMex
                 {
                     sInArg.uiSensorSubIdx = 1;
                     eStatus = (ASL_STATUS)LanletraSensorVirtualCustom.LanletraDisableVirtualCustom(&sInArg);
-                    if ((int)eStatus == (int)ASL_STATUS.eSTATUS_SUCCESS)
+                    if (eStatus == ASL_STATUS.eSTATUS_SUCCESS)
                     {
                         uiIsVirtualCustomEnabled = uiIsVirtualCustomEnabled ^ (uint)(1 << (int)sInArg.uiSensorSubIdx);
                     }
@@ -633,7 +633,7 @@ namespace DalveMex
             {
                 eStatus = ASL_STATUS.eSTATUS_FAILURE;
             }
-            if ((ASL_ADDITIONAL_INFO*)0 != psAdditionalData)
+            if (null != psAdditionalData)
             {
                 psAdditionalData = null;
             }
