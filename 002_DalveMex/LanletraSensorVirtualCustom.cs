@@ -43,7 +43,7 @@ internal class LanletraSensorVirtualCustom
         catch (Exception ex)
         {
             LanletraSensorSupportFunc.LanletraLogDebugMessage(
-                "Exception in OnVirtualCustomSensorStopped : " + ex?.ToString() + "\n",
+                "Exception in OnVirtualCustomSensorStopped : " + ex + "\n",
                 LanletraSensorSupportFunc.fptrLog
             );
         }
@@ -83,7 +83,7 @@ internal class LanletraSensorVirtualCustom
         catch (Exception ex)
         {
             LanletraSensorSupportFunc.LanletraLogDebugMessage(
-                "Exception in OnVirtualCustomSensorAdded : " + ex?.ToString() + "\n",
+                "Exception in OnVirtualCustomSensorAdded : " + ex + "\n",
                 LanletraSensorSupportFunc.fptrLog
             );
         }
@@ -220,7 +220,7 @@ internal class LanletraSensorVirtualCustom
         catch (Exception ex)
         {
             LanletraSensorSupportFunc.LanletraLogDebugMessage(
-                "OnVirtualCustomSensorReadingChanged : Exception - " + ex?.ToString() + "\n",
+                "OnVirtualCustomSensorReadingChanged : Exception - " + ex + "\n",
                 LanletraSensorSupportFunc.fptrLog
             );
         }
@@ -296,7 +296,7 @@ internal class LanletraSensorVirtualCustom
         catch (Exception ex)
         {
             LanletraSensorSupportFunc.LanletraLogDebugMessage(
-                "Exception in LanletraEnableVirtualCustom : " + ex?.ToString() + "\n",
+                "Exception in LanletraEnableVirtualCustom : " + ex + "\n",
                 LanletraSensorSupportFunc.fptrLog
             );
             ret = ASL_STATUS.eSTATUS_FAILURE;
@@ -351,7 +351,7 @@ internal class LanletraSensorVirtualCustom
         catch (Exception ex)
         {
             LanletraSensorSupportFunc.LanletraLogDebugMessage(
-                "Exception in LanletraDisableVirtualCustom : " + ex?.ToString() + "\n",
+                "Exception in LanletraDisableVirtualCustom : " + ex + "\n",
                 LanletraSensorSupportFunc.fptrLog
             );
             ret = ASL_STATUS.eSTATUS_FAILURE;
