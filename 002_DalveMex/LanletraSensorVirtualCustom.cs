@@ -14,16 +14,16 @@ internal class LanletraSensorVirtualCustom
     private static string strVirtualCustomSelector;
     private static Guid sGUIDVirtualCustomDeviceVendorDefinedTypeID = new Guid(
         0xE048133Bu,
-        45_126,
-        18_678,
-        174,
-        98,
-        189,
-        109,
-        190,
-        217,
-        195,
-        0
+        0xB046,
+        0x48F6,
+        0xAE,
+        0x62,
+        0xBD,
+        0x6D,
+        0xBE,
+        0xD9,
+        0xC3,
+        0x00
     );
     private static object syncLock = new object();
 
