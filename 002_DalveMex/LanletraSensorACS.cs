@@ -211,7 +211,7 @@ namespace DalveMex
                     uiCalibrationStatus = Convert.ToUInt32(acsReadingObj.Properties[LanletraSensorSupportFunc.CustomKey[(int)ASL_CustomACSIndex.AMS_CALIB_STATUS_U32]]);
                     uiSamplingPeriod = Convert.ToUInt32(acsReadingObj.Properties[LanletraSensorSupportFunc.CustomKey[(int)ASL_CustomACSIndex.AMS_SAMPLING_PERIOD_U32]]);
                     CSDFlag = Convert.ToUInt32(acsReadingObj.Properties[LanletraSensorSupportFunc.CustomKey[(int)ASL_CustomACSIndex.AMS_CSD_DATA_VALID_U32]]);
-                    if(1==CSDFlag)
+                    if((uint)ASL_CSD_FLAG.eALS_EGISVISON_V1==CSDFlag)
                     {
                         CSD_0 = Convert.ToUInt64(acsReadingObj.Properties[LanletraSensorSupportFunc.CustomKey[(int)ASL_CustomACSIndex.AMS_CSD_CAP_0_U64]]);
                         CSD_1 = Convert.ToUInt32(acsReadingObj.Properties[LanletraSensorSupportFunc.CustomKey[(int)ASL_CustomACSIndex.AMS_CSD_CAP_1_U32]]);
@@ -276,7 +276,7 @@ namespace DalveMex
                     sAsl_ACSCustomData.fACS_Custom_LuxGain = fLuxGain;
                     sAsl_ACSCustomData.uiACS_Custom_CalibStatus = uiCalibrationStatus;
                     sAsl_ACSCustomData.uiACS_Custom_CSDFlag = CSDFlag;
-                    if (1 == sAsl_ACSCustomData.uiACS_Custom_CSDFlag)
+                    if ((uint)ASL_CSD_FLAG.eALS_EGISVISON_V1 == sAsl_ACSCustomData.uiACS_Custom_CSDFlag)
                     {
                         sAsl_ACSCustomData.uiACS_Custom_CSD_0 = CSD_0;
                         sAsl_ACSCustomData.uiACS_Custom_CSD_1 = CSD_1;

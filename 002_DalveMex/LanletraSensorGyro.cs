@@ -77,8 +77,8 @@ namespace DalveMex
                     GyroDefaultData.fGyro_Default_Y = fTempGyro_Default_Y;
                     GyroDefaultData.fGyro_Default_Z = fTempGyro_Default_Z;
 
-                    InArg.uiSensorIdx = 1;
-                    InArg.uiSensorSubIdx = 0;
+                    InArg.uiSensorIdx = (uint)LANLETRA_SENSOR_STATUS.LANLETRA_GYRO_SENSOR;
+                    InArg.uiSensorSubIdx = (uint)ASL_SUB_INDEX_GYRO.eSUB_GYRO_DEFAULT;
 
                     OutArg.uiBufferData = &GyroDefaultData;
                     OutArg.uiLength = (uint)sizeof(ASL_GyroDefaultData);
@@ -106,7 +106,7 @@ namespace DalveMex
 
             try
             {
-                if (InArg->uiSensorSubIdx == 0) // DEFAULT GYRO
+                if (InArg->uiSensorSubIdx == (uint)ASL_SUB_INDEX_GYRO.eSUB_GYRO_DEFAULT) // DEFAULT GYRO
                 {
                     if (clDefaultGyro == null)
                     {
@@ -154,7 +154,7 @@ namespace DalveMex
 
             try
             {
-                if (InArg->uiSensorSubIdx == 0) // DEFAULT GYRO
+                if (InArg->uiSensorSubIdx == (uint)ASL_SUB_INDEX_GYRO.eSUB_GYRO_DEFAULT) // DEFAULT GYRO
                 {
                     if (clDefaultGyro != null)
                     {

@@ -97,8 +97,8 @@ namespace DalveMex
                     Gyro2CustomDefaultData.iGyro2_CustomDefault_RawY = iTempGyro2_CustomDefault_RawY;
                     Gyro2CustomDefaultData.iGyro2_CustomDefault_RawZ = iTempGyro2_CustomDefault_RawZ;
 
-                    InArg.uiSensorIdx = 7;
-                    InArg.uiSensorSubIdx = 0;
+                    InArg.uiSensorIdx = (uint)LANLETRA_SENSOR_STATUS.LANLETRA_GYRO2_SENSOR;
+                    InArg.uiSensorSubIdx = (uint)ASL_SUB_INDEX_GYRO2.eSUB_GYRO2_CUSTOM_DEFAULT;
 
                     OutArg.uiBufferData = &Gyro2CustomDefaultData;
                     OutArg.uiLength = (uint)sizeof(ASL_Gyro2CustomDefaultData);
@@ -126,7 +126,7 @@ namespace DalveMex
 
             try
             {
-                if (InArg->uiSensorSubIdx == 0) // DEFAULT CUSTOM GYRO 2
+                if (InArg->uiSensorSubIdx == (uint)ASL_SUB_INDEX_GYRO2.eSUB_GYRO2_CUSTOM_DEFAULT) // DEFAULT CUSTOM GYRO 2
                 {
                     if (clCustomDefaultGyro2 == null)
                     {
@@ -175,7 +175,7 @@ namespace DalveMex
 
             try
             {
-                if (InArg->uiSensorSubIdx == 0) // DEFAULT CUSTOM GYRO 2
+                if (InArg->uiSensorSubIdx == (uint)ASL_SUB_INDEX_GYRO2.eSUB_GYRO2_CUSTOM_DEFAULT) // DEFAULT CUSTOM GYRO 2
                 {
                     if (clCustomDefaultGyro2 != null)
                     {

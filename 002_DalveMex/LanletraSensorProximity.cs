@@ -265,7 +265,7 @@ namespace DalveMex
                     stPRXCustomDefaultData.uiPRX_CustomDefault_SensorMode                      = Convert.ToUInt32(reading.Properties[LanletraSensorSupportFunc.CustomKey[19]]);
                     /*21*/
                     stPRXCustomDefaultData.uiPRX_CustomDefault_CSDFlag                         = Convert.ToUInt32(reading.Properties[LanletraSensorSupportFunc.CustomKey[20]]);
-                    if (3 == stPRXCustomDefaultData.uiPRX_CustomDefault_CSDFlag)
+                    if ((uint)ASL_CSD_FLAG.eHPD_EGISVISON_V3 == stPRXCustomDefaultData.uiPRX_CustomDefault_CSDFlag)
                     {
                         /*22*/
                         stPRXCustomDefaultData.uiPRX_CustomDefault_CSD_0                       = Convert.ToUInt64(reading.Properties[LanletraSensorSupportFunc.CustomKey[21]]);
@@ -774,7 +774,7 @@ namespace DalveMex
                     /**  CUSTOM Default
                      *  ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_DEFAULT       = 1
                      **/
-                    if (1 == pMtStInArg->uiSensorSubIdx)
+                    if ((uint)ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_DEFAULT == pMtStInArg->uiSensorSubIdx)
                     {
                         if (clCustomDefaultPRX == null)
                         {
@@ -800,7 +800,7 @@ namespace DalveMex
                     /**  CUSTOM Recorder
                      *  ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_RECORDER       = 2
                      **/
-                    else if (2 == pMtStInArg->uiSensorSubIdx)
+                    else if ((uint)ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_RECORDER == pMtStInArg->uiSensorSubIdx)
                     {
                         if (clCustomRecorderPRX == null)
                         {
@@ -827,7 +827,7 @@ namespace DalveMex
                     /**  CUSTOM FaceInfo
                      *  ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_FACEINFO       = 3
                      **/
-                    else if (3 == pMtStInArg->uiSensorSubIdx)
+                    else if ((uint)ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_FACEINFO == pMtStInArg->uiSensorSubIdx)
                     {
                         if (clCustomFaceInfoPRX == null)
                         {
@@ -853,7 +853,7 @@ namespace DalveMex
                     /**  CUSTOM GesturePosture
                      *  ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_GESTUREPOSTURE = 4
                      **/
-                    else if (4 == pMtStInArg->uiSensorSubIdx)
+                    else if ((uint)ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_GESTUREPOSTURE == pMtStInArg->uiSensorSubIdx)
                     {
                         if (clCustomGesturePosturePRX == null)
                         {
@@ -914,7 +914,7 @@ namespace DalveMex
                     watcherDefaultPRX.Stop();
                     clDefaultPRX = null;
                 }
-                else if (1 == pMtStInArg->uiSensorSubIdx)
+                else if ((uint)ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_DEFAULT == pMtStInArg->uiSensorSubIdx)
                 {
                     if (clCustomDefaultPRX != null)
                     {
@@ -926,7 +926,7 @@ namespace DalveMex
                     watcherCustomDefaultPRX.Stop();
                     clCustomDefaultPRX = null;
                 }
-                else if (2 == pMtStInArg->uiSensorSubIdx)
+                else if ((uint)ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_RECORDER == pMtStInArg->uiSensorSubIdx)
                 {
                     if (clCustomRecorderPRX != null)
                     {
@@ -938,7 +938,7 @@ namespace DalveMex
                     watcherCustomRecorderPRX.Stop();
                     clCustomRecorderPRX = null;
                 }
-                else if (3 == pMtStInArg->uiSensorSubIdx)
+                else if ((uint)ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_FACEINFO == pMtStInArg->uiSensorSubIdx)
                 {
                     if (clCustomFaceInfoPRX != null)
                     {
@@ -950,7 +950,7 @@ namespace DalveMex
                     watcherCustomFaceInfoPRX.Stop();
                     clCustomFaceInfoPRX = null;
                 }
-                else if (4 == pMtStInArg->uiSensorSubIdx)
+                else if ((uint)ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_GESTUREPOSTURE == pMtStInArg->uiSensorSubIdx)
                 {
                     if (clCustomGesturePosturePRX != null)
                     {
@@ -1000,7 +1000,7 @@ namespace DalveMex
             /**  CUSTOM Recorder
              *  ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_RECORDER       = 2
              **/
-            if (2 == mtStInArg.uiSensorSubIdx)
+            if ((uint)ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_RECORDER == mtStInArg.uiSensorSubIdx)
             {
                 fixed (void* pSensorCategoryData = &sPRXRecorderData)
                 {
@@ -1011,7 +1011,7 @@ namespace DalveMex
             /**  CUSTOM FaceInfo
              *  ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_FACEINFO       = 3
              **/
-            else if (3 == mtStInArg.uiSensorSubIdx)
+            else if ((uint)ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_FACEINFO == mtStInArg.uiSensorSubIdx)
             {
                 fixed (void* pSensorCategoryData = &sPRXFaceInformation)
                 {
@@ -1022,7 +1022,7 @@ namespace DalveMex
             /**  CUSTOM GesturePosture
              *  ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_GESTUREPOSTURE = 4
              **/
-            else if (4 == mtStInArg.uiSensorSubIdx)
+            else if ((uint)ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_GESTUREPOSTURE == mtStInArg.uiSensorSubIdx)
             {
                 fixed (void* pSensorCategoryData = &sPRXGesturePostureInfo)
                 {

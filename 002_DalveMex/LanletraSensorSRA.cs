@@ -162,7 +162,7 @@ namespace DalveMex
                         protoSRAValue.uiSRA_Default_WkmpCount = uiWkmpCount;
 
                         argIN.uiSensorIdx = (uint)SENSOR_TYPE.eSENSOR_TYPE_SRA;
-                        argIN.uiSensorSubIdx = 0;
+                        argIN.uiSensorSubIdx = (uint)ASL_SUB_INDEX_SRA.eSUB_SRA_DEFAULT;
                         argOUT.uiBufferData = &protoSRAValue;
                         argOUT.uiLength = (uint)sizeof(ASL_SRADefaultData);
                         LanletraSensorSupportFunc.cbFunOnEvent(&argIN, &argOUT);
@@ -200,7 +200,7 @@ namespace DalveMex
 
             try
             {
-                if (pIN->uiSensorSubIdx == 0)
+                if (pIN->uiSensorSubIdx == (uint)ASL_SUB_INDEX_SRA.eSUB_SRA_DEFAULT)
                 {
                     if (LanletraSensorSRA.clDefaultSRA == null)
                     {
@@ -259,7 +259,7 @@ namespace DalveMex
 
             try
             {
-                if (pIN->uiSensorSubIdx == 0)
+                if (pIN->uiSensorSubIdx == (uint)ASL_SUB_INDEX_SRA.eSUB_SRA_DEFAULT)
                 {
                     if (LanletraSensorSRA.clDefaultSRA != null)
                     {

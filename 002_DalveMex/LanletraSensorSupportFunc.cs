@@ -163,7 +163,7 @@ namespace DalveMex
                 }
                 LanletraLogDebugMessage("LanletraLibEnableSensor: After Enabling, uiIsAccelEnabled:0x" + uiIsAccelEnabled.ToString("X") + "\n", fptrLog);
             }
-            else if (1 == (*sInArg).uiSensorIdx)
+            else if ((uint)LANLETRA_SENSOR_STATUS.LANLETRA_GYRO_SENSOR == (*sInArg).uiSensorIdx)
             {
                 LanletraLogDebugMessage("LanletraLibEnableSensor: Before Enabling, uiIsGyroEnabled:0x" + uiIsGyroEnabled.ToString("X") + "\n", fptrLog);
                 eStatus = (ASL_STATUS)LanletraSensorGyro.LanletraEnableGyro(pInArg);
@@ -173,7 +173,7 @@ namespace DalveMex
                 }
                 LanletraLogDebugMessage("LanletraLibEnableSensor: After Enabling, uiIsGyroEnabled:0x" + uiIsGyroEnabled.ToString("X") + "\n", fptrLog);
             }
-            else if (2 == (*sInArg).uiSensorIdx)
+            else if ((uint)LANLETRA_SENSOR_STATUS.LANLETRA_MAG_SENSOR == (*sInArg).uiSensorIdx)
             {
                 LanletraLogDebugMessage("LanletraLibEnableSensor: Before Enabling, uiIsMagEnabled:0x" + uiIsMagEnabled.ToString("X") + "\n", fptrLog);
                 eStatus = (ASL_STATUS)LanletraSensorMag.LanletraEnableMag(pInArg);
@@ -183,7 +183,7 @@ namespace DalveMex
                 }
                 LanletraLogDebugMessage("LanletraLibEnableSensor: After Enabling, uiIsMagEnabled:0x" + uiIsMagEnabled.ToString("X") + "\n", fptrLog);
             }
-            else if (3 == (*sInArg).uiSensorIdx)
+            else if ((uint)LANLETRA_SENSOR_STATUS.LANLETRA_SRA_SENSOR == (*sInArg).uiSensorIdx)
             {
                 LanletraLogDebugMessage("LanletraLibEnableSensor: Before Enabling, uiIsSRAEnabled:0x" + uiIsSRAEnabled.ToString("X") + "\n", fptrLog);
                 eStatus = (ASL_STATUS)LanletraSensorSRA.LanletraEnableSRA(pInArg);
@@ -193,7 +193,7 @@ namespace DalveMex
                 }
                 LanletraLogDebugMessage("LanletraLibEnableSensor: After Enabling, uiIsSRAEnabled:0x" + uiIsSRAEnabled.ToString("X") + "\n", fptrLog);
             }
-            else if (4 == (*sInArg).uiSensorIdx)
+            else if ((uint)LANLETRA_SENSOR_STATUS.LANLETRA_ACS_SENSOR == (*sInArg).uiSensorIdx)
             {
                 LanletraLogDebugMessage("LanletraLibEnableSensor: Before Enabling, uiIsACSEnabled:0x" + uiIsACSEnabled.ToString("X") + "\n", fptrLog);
                 eStatus = (ASL_STATUS)LanletraSensorACS.LanletraEnableACS(pInArg);
@@ -203,7 +203,7 @@ namespace DalveMex
                 }
                 LanletraLogDebugMessage("LanletraLibEnableSensor: After Enabling, uiIsACSEnabled:0x" + uiIsACSEnabled.ToString("X") + "\n", fptrLog);
             }
-            else if (5 == (*sInArg).uiSensorIdx)
+            else if ((uint)LANLETRA_SENSOR_STATUS.LANLETRA_PROXIMITY_SENSOR == (*sInArg).uiSensorIdx)
             {
                 LanletraLogDebugMessage("LanletraLibEnableSensor: Before Enabling, uiIsProximityEnabled:0x" + uiIsProximityEnabled.ToString("X") + "\n", fptrLog);
                 eStatus = (ASL_STATUS)LanletraSensorProximity.LanletraEnablePRX(pInArg);
@@ -213,7 +213,7 @@ namespace DalveMex
                 }
                 LanletraLogDebugMessage("LanletraLibEnableSensor: After Enabling, uiIsProximityEnabled:0x" + uiIsProximityEnabled.ToString("X") + "\n", fptrLog);
             }
-            else if (7 == (*sInArg).uiSensorIdx)
+            else if ((uint)LANLETRA_SENSOR_STATUS.LANLETRA_GYRO2_SENSOR == (*sInArg).uiSensorIdx)
             {
                 LanletraLogDebugMessage("LanletraLibEnableSensor: Before Enabling, uiIsGyro2Enabled:0x" + uiIsGyro2Enabled.ToString("X") + "\n", fptrLog);
                 eStatus = (ASL_STATUS)LanletraSensorGyro2.LanletraEnableGyro2(pInArg);
@@ -223,7 +223,7 @@ namespace DalveMex
                 }
                 LanletraLogDebugMessage("LanletraLibEnableSensor: After Enabling, uiIsGyro2Enabled:0x" + uiIsGyro2Enabled.ToString("X") + "\n", fptrLog);
             }
-            else if (16 == (*sInArg).uiSensorIdx)
+            else if ((uint)LANLETRA_SENSOR_STATUS.LANLETRA_VIRTUAL_CUSTOM == (*sInArg).uiSensorIdx)
             {
                 LanletraLogDebugMessage("LanletraLibEnableSensor: Before Enabling, uiIsVirtualCustomEnabled:0x" + uiIsVirtualCustomEnabled.ToString("X") + "\n", fptrLog);
                 eStatus = (ASL_STATUS)LanletraSensorVirtualCustom.LanletraEnableVirtualCustom(pInArg);
@@ -250,7 +250,7 @@ namespace DalveMex
             LanletraLogDebugMessage("LanletraLibGetSensorData : Entry!\n", fptrLog);
             Buffer.MemoryCopy(pInArg, &sInArg, sizeof(ASL_ARG_IN), sizeof(ASL_ARG_IN));
             LanletraLogDebugMessage("LanletraLibGetSensorData: SensorIdx = " + sInArg.uiSensorIdx + " SensorSubIdx = " + sInArg.uiSensorSubIdx + "\n", fptrLog);
-            if (5 == sInArg.uiSensorIdx)
+            if ((uint)LANLETRA_SENSOR_STATUS.LANLETRA_PROXIMITY_SENSOR == sInArg.uiSensorIdx)
             {
                 /* Check if the sensor is enumerated */
                 if (0 == (uiIsProximityEnabled & (uint)(1 << (int)sInArg.uiSensorSubIdx)))
@@ -297,7 +297,7 @@ namespace DalveMex
                     uiIsAccelEnabled = uiIsAccelEnabled ^ (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
             }
-            else if (1 == (*sInArg).uiSensorIdx)
+            else if ((uint)LANLETRA_SENSOR_STATUS.LANLETRA_GYRO_SENSOR == (*sInArg).uiSensorIdx)
             {
                 /* Check if the sensor is enumerated */
                 if (0 == (uiIsGyroEnabled & (uint)(1 << (int)sInArg->uiSensorSubIdx)))
@@ -311,7 +311,7 @@ namespace DalveMex
                     uiIsGyroEnabled = uiIsGyroEnabled ^ (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
             }
-            else if (2 == (*sInArg).uiSensorIdx)
+            else if ((uint)LANLETRA_SENSOR_STATUS.LANLETRA_MAG_SENSOR == (*sInArg).uiSensorIdx)
             {
                 /* Check if the sensor is enumerated */
                 if (0 == (uiIsMagEnabled & (uint)(1 << (int)sInArg->uiSensorSubIdx)))
@@ -325,7 +325,7 @@ namespace DalveMex
                     uiIsMagEnabled = uiIsMagEnabled ^ (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
             }
-            else if (3 == (*sInArg).uiSensorIdx)
+            else if ((uint)LANLETRA_SENSOR_STATUS.LANLETRA_SRA_SENSOR == (*sInArg).uiSensorIdx)
             {
                 /* Check if the sensor is enumerated */
                 if (0 == (uiIsSRAEnabled & (uint)(1 << (int)sInArg->uiSensorSubIdx)))
@@ -340,7 +340,7 @@ namespace DalveMex
                     uiIsSRAEnabled = uiIsSRAEnabled ^ (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
             }
-            else if (4 == (*sInArg).uiSensorIdx)
+            else if ((uint)LANLETRA_SENSOR_STATUS.LANLETRA_ACS_SENSOR == (*sInArg).uiSensorIdx)
             {
                 /* Check if the sensor is enumerated */
                 if (0 == (uiIsACSEnabled & (uint)(1 << (int)sInArg->uiSensorSubIdx)))
@@ -355,7 +355,7 @@ namespace DalveMex
                     uiIsACSEnabled = uiIsACSEnabled ^ (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
             }
-            else if (5 == (*sInArg).uiSensorIdx)
+            else if ((uint)LANLETRA_SENSOR_STATUS.LANLETRA_PROXIMITY_SENSOR == (*sInArg).uiSensorIdx)
             {
                 /* Check if the sensor is enumerated */
                 if (0 == (uiIsProximityEnabled & (uint)(1 << (int)sInArg->uiSensorSubIdx)))
@@ -370,7 +370,7 @@ namespace DalveMex
                     uiIsProximityEnabled = uiIsProximityEnabled ^ (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
             }
-            else if (7 == (*sInArg).uiSensorIdx)
+            else if ((uint)LANLETRA_SENSOR_STATUS.LANLETRA_GYRO2_SENSOR == (*sInArg).uiSensorIdx)
             {
                 /* Check if the sensor is enumerated */
                 if (0 == (uiIsGyro2Enabled & (uint)(1 << (int)sInArg->uiSensorSubIdx)))
@@ -384,7 +384,7 @@ namespace DalveMex
                     uiIsGyro2Enabled = uiIsGyro2Enabled ^ (uint)(1 << (int)sInArg->uiSensorSubIdx);
                 }
             }
-            else if (16 == (*sInArg).uiSensorIdx)
+            else if ((uint)LANLETRA_SENSOR_STATUS.LANLETRA_VIRTUAL_CUSTOM == (*sInArg).uiSensorIdx)
             {
                 /* Check if the sensor is enumerated */
                 if (0 == (uiIsVirtualCustomEnabled & (uint)(1 << (int)sInArg->uiSensorSubIdx)))
