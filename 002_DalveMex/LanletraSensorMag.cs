@@ -148,20 +148,20 @@ namespace DalveMex
                 ASL_ARG_IN stArgIn = new ASL_ARG_IN();
                 ASL_ARG_OUT stArgOut = new ASL_ARG_OUT();
                 ASL_MagRotVectorData RotVectorData = new ASL_MagRotVectorData();
-                float iQuatW = 0; float iQuatX = 0; float iQuatY = 0; float iQuatZ = 0;
+                float fQuatW = 0; float fQuatX = 0; float fQuatY = 0; float fQuatZ = 0;
                 uint uiYawAccuracy = 0; int iDeclinationAngle = 0; int iRotationAngle = 0;
 
                 if (clRotVectorMag != null)
                 {
-                    iQuatW = magData.Reading.Quaternion.W;
-                    iQuatX = magData.Reading.Quaternion.X;
-                    iQuatY = magData.Reading.Quaternion.Y;
-                    iQuatZ = magData.Reading.Quaternion.Z;
+                    fQuatW = magData.Reading.Quaternion.W;
+                    fQuatX = magData.Reading.Quaternion.X;
+                    fQuatY = magData.Reading.Quaternion.Y;
+                    fQuatZ = magData.Reading.Quaternion.Z;
                     uiYawAccuracy = (uint)magData.Reading.YawAccuracy;
-                    RotVectorData.fMag_RotVector_QuatW = iQuatW;
-                    RotVectorData.fMag_RotVector_QuatX = iQuatX;
-                    RotVectorData.fMag_RotVector_QuatY = iQuatY;
-                    RotVectorData.fMag_RotVector_QuatZ = iQuatZ;
+                    RotVectorData.fMag_RotVector_QuatW = fQuatW;
+                    RotVectorData.fMag_RotVector_QuatX = fQuatX;
+                    RotVectorData.fMag_RotVector_QuatY = fQuatY;
+                    RotVectorData.fMag_RotVector_QuatZ = fQuatZ;
                     RotVectorData.uiMag_RotVector_Accuracy = uiYawAccuracy;
                     RotVectorData.iMag_RotVector_DeclinationAngle = iDeclinationAngle;
                     RotVectorData.iMag_RotVector_RotationAngle = iRotationAngle;

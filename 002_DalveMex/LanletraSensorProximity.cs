@@ -616,7 +616,7 @@ namespace DalveMex
             System.Threading.Monitor.Enter(syncLock);
             try
             {
-                ASL_ARG_IN sto_InArg = new ASL_ARG_IN();
+                ASL_ARG_IN stInArg = new ASL_ARG_IN();
                 ASL_ARG_OUT stPRXOutArg = new ASL_ARG_OUT();
 
                 ASL_PRXGesturePostureInfo stPRXOutputdata = new ASL_PRXGesturePostureInfo();
@@ -716,11 +716,11 @@ namespace DalveMex
                     stPRXOutputdata.sPRX_RecognitionInfo.uiRecognition_JudgeInfo3 = sPRXGesturePostureInfo.sPRX_RecognitionInfo.uiRecognition_JudgeInfo3;
 
 
-                    sto_InArg.uiSensorIdx = (uint)ASL_INT_SENSOR_IDX.ASL_INT_PRX;
-                    sto_InArg.uiSensorSubIdx = (uint)ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_GESTUREPOSTURE;
+                    stInArg.uiSensorIdx = (uint)ASL_INT_SENSOR_IDX.ASL_INT_PRX;
+                    stInArg.uiSensorSubIdx = (uint)ASL_PRX_ATTRIB_CATEGORY.ASL_PRX_ATTRIB_CUSTOM_GESTUREPOSTURE;
                     stPRXOutArg.uiBufferData = &stPRXOutputdata;
                     stPRXOutArg.uiLength = (uint)sizeof(ASL_PRXGesturePostureInfo);
-                    LanletraSensorSupportFunc.cbFunOnEvent(&sto_InArg, &stPRXOutArg);
+                    LanletraSensorSupportFunc.cbFunOnEvent(&stInArg, &stPRXOutArg);
                     LanletraSensorSupportFunc.LanletraLogDebugMessage("OnCustomGesturePosturePRXReadingChanged : Callback Done.\n", LanletraSensorSupportFunc.fptrLog);
                 }
             }

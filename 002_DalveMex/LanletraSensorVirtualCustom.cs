@@ -110,52 +110,52 @@ internal class LanletraSensorVirtualCustom
             var argOut = new ASL_ARG_OUT();
             var outVirtualCustomData = new ASL_VirtualCustomData();
             var fLux = 0.0F;
-            uint iIsAccelPresent = 0,
-                iIsGyroPresent = 0,
-                iIsMagPresent = 0,
-                iIsSRAPresent = 0,
-                iIsACSPresent = 0,
-                iIsPRXPresent = 0,
-                iMode = 0,
+            uint uiIsAccelPresent = 0,
+                uiIsGyroPresent = 0,
+                uiIsMagPresent = 0,
+                uiIsSRAPresent = 0,
+                uiIsACSPresent = 0,
+                uiIsPRXPresent = 0,
+                uiMode = 0,
                 uiAngle = 0,
-                iLidState = 0,
-                iOnTableState = 0,
-                iInBagState = 0,
-                iIsHumanPresent = 0;
+                uiLidState = 0,
+                uiOnTableState = 0,
+                uiInBagState = 0,
+                uiIsHumanPresent = 0;
             if (clVirtualCustom != null)
             {
                 var virtualCustomCurrentData = sender.GetCurrentReading();
-                iIsAccelPresent = Convert.ToUInt32(
+                uiIsAccelPresent = Convert.ToUInt32(
                     virtualCustomCurrentData.Properties[
                         LanletraSensorSupportFunc.CustomKey[(int)CustomKeyOrder.VirtualCustomIsAccelPresent]
                     ]
                 );
-                iIsGyroPresent = Convert.ToUInt32(
+                uiIsGyroPresent = Convert.ToUInt32(
                     virtualCustomCurrentData.Properties[
                         LanletraSensorSupportFunc.CustomKey[(int)CustomKeyOrder.VirtualCustomIsGyroPresent]
                     ]
                 );
-                iIsMagPresent = Convert.ToUInt32(
+                uiIsMagPresent = Convert.ToUInt32(
                     virtualCustomCurrentData.Properties[
                         LanletraSensorSupportFunc.CustomKey[(int)CustomKeyOrder.VirtualCustomIsMagPresent]
                     ]
                 );
-                iIsSRAPresent = Convert.ToUInt32(
+                uiIsSRAPresent = Convert.ToUInt32(
                     virtualCustomCurrentData.Properties[
                         LanletraSensorSupportFunc.CustomKey[(int)CustomKeyOrder.VirtualCustomIsSRAPresent]
                     ]
                 );
-                iIsACSPresent = Convert.ToUInt32(
+                uiIsACSPresent = Convert.ToUInt32(
                     virtualCustomCurrentData.Properties[
                         LanletraSensorSupportFunc.CustomKey[(int)CustomKeyOrder.VirtualCustomIsACSPresent]
                     ]
                 );
-                iIsPRXPresent = Convert.ToUInt32(
+                uiIsPRXPresent = Convert.ToUInt32(
                     virtualCustomCurrentData.Properties[
                         LanletraSensorSupportFunc.CustomKey[(int)CustomKeyOrder.VirtualCustomIsPRXPresent]
                     ]
                 );
-                iMode = Convert.ToUInt32(
+                uiMode = Convert.ToUInt32(
                     virtualCustomCurrentData.Properties[
                         LanletraSensorSupportFunc.CustomKey[(int)CustomKeyOrder.VirtualCustomMode]
                     ]
@@ -165,22 +165,22 @@ internal class LanletraSensorVirtualCustom
                         LanletraSensorSupportFunc.CustomKey[(int)CustomKeyOrder.VirtualCustomAngle]
                     ]
                 );
-                iLidState = Convert.ToUInt32(
+                uiLidState = Convert.ToUInt32(
                     virtualCustomCurrentData.Properties[
                         LanletraSensorSupportFunc.CustomKey[(int)CustomKeyOrder.VirtualCustomLidState]
                     ]
                 );
-                iOnTableState = Convert.ToUInt32(
+                uiOnTableState = Convert.ToUInt32(
                     virtualCustomCurrentData.Properties[
                         LanletraSensorSupportFunc.CustomKey[(int)CustomKeyOrder.VirtualCustomOnTableState]
                     ]
                 );
-                iInBagState = Convert.ToUInt32(
+                uiInBagState = Convert.ToUInt32(
                     virtualCustomCurrentData.Properties[
                         LanletraSensorSupportFunc.CustomKey[(int)CustomKeyOrder.VirtualCustomInBagState]
                     ]
                 );
-                iIsHumanPresent = Convert.ToUInt32(
+                uiIsHumanPresent = Convert.ToUInt32(
                     virtualCustomCurrentData.Properties[
                         LanletraSensorSupportFunc.CustomKey[(int)CustomKeyOrder.VirtualCustomIsHumanPresent]
                     ]
@@ -190,18 +190,18 @@ internal class LanletraSensorVirtualCustom
                         LanletraSensorSupportFunc.CustomKey[(int)CustomKeyOrder.VirtualCustomLux]
                     ]
                 );
-                outVirtualCustomData.uiVirtualCustom_IsAccelPresent = iIsAccelPresent;
-                outVirtualCustomData.uiVirtualCustom_IsGyroPresent = iIsGyroPresent;
-                outVirtualCustomData.uiVirtualCustom_IsMagPresent = iIsMagPresent;
-                outVirtualCustomData.uiVirtualCustom_IsSRAPresent = iIsSRAPresent;
-                outVirtualCustomData.uiVirtualCustom_IsACSPresent = iIsACSPresent;
-                outVirtualCustomData.uiVirtualCustom_IsPRXPresent = iIsPRXPresent;
-                outVirtualCustomData.uiVirtualCustom_Mode = iMode;
+                outVirtualCustomData.uiVirtualCustom_IsAccelPresent = uiIsAccelPresent;
+                outVirtualCustomData.uiVirtualCustom_IsGyroPresent = uiIsGyroPresent;
+                outVirtualCustomData.uiVirtualCustom_IsMagPresent = uiIsMagPresent;
+                outVirtualCustomData.uiVirtualCustom_IsSRAPresent = uiIsSRAPresent;
+                outVirtualCustomData.uiVirtualCustom_IsACSPresent = uiIsACSPresent;
+                outVirtualCustomData.uiVirtualCustom_IsPRXPresent = uiIsPRXPresent;
+                outVirtualCustomData.uiVirtualCustom_Mode = uiMode;
                 outVirtualCustomData.uiVirtualCustom_Angle = uiAngle;
-                outVirtualCustomData.uiVirtualCustom_LidState = iLidState;
-                outVirtualCustomData.uiVirtualCustom_OnTableState = iOnTableState;
-                outVirtualCustomData.uiVirtualCustom_InBagState = iInBagState;
-                outVirtualCustomData.uiVirtualCustom_IsHumanPresent = iIsHumanPresent;
+                outVirtualCustomData.uiVirtualCustom_LidState = uiLidState;
+                outVirtualCustomData.uiVirtualCustom_OnTableState = uiOnTableState;
+                outVirtualCustomData.uiVirtualCustom_InBagState = uiInBagState;
+                outVirtualCustomData.uiVirtualCustom_IsHumanPresent = uiIsHumanPresent;
                 outVirtualCustomData.fVirtualCustom_Lux = fLux;
 
                 argIn.uiSensorIdx = (uint)ASL_SENSOR_INDEX.eSENSOR_INDEX_VIRTUAL_CUSTOM;
