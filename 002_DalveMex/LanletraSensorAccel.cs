@@ -42,7 +42,7 @@ namespace DalveMex
                 clDefaultAccel = await Accelerometer.FromIdAsync(accelDefaultSensorDevice.Id);
                 if (clDefaultAccel != null)
                 {
-                    AccelerometerReading currentReading = clDefaultAccel.GetCurrentReading();
+                    clDefaultAccel.GetCurrentReading();
                 } 
                 else
                 {
@@ -122,7 +122,7 @@ namespace DalveMex
                 clSimpleOrientationAccel = await SimpleOrientationSensor.FromIdAsync(accelSimpleOrientationSensorDevice.Id);
                 if (clSimpleOrientationAccel != null)
                 {
-                    SimpleOrientation currentReading = clSimpleOrientationAccel.GetCurrentOrientation();
+                    clSimpleOrientationAccel.GetCurrentOrientation();
                 }
                 else
                 {
@@ -196,7 +196,7 @@ namespace DalveMex
                 clRawCustomAccel = await CustomSensor.FromIdAsync(accelRawCustomSensorDevice.Id);
                 if (clRawCustomAccel != null)
                 {
-                    CustomSensorReading currentReading = clRawCustomAccel.GetCurrentReading();
+                    clRawCustomAccel.GetCurrentReading();
                 }
                 else
                 {

@@ -54,7 +54,7 @@ namespace DalveMex
                 clDefaultMag = await Magnetometer.FromIdAsync(magDefaultSensorDevice.Id);
                 if (clDefaultMag != null)
                 {
-                    MagnetometerReading magReading = clDefaultMag.GetCurrentReading();
+                    clDefaultMag.GetCurrentReading();
                 }
                 else {
                     LanletraSensorSupportFunc.LanletraLogDebugMessage("OnDefaultMagAdded : clDefaultMag is null\n", LanletraSensorSupportFunc.fptrLog);
@@ -127,7 +127,7 @@ namespace DalveMex
                 clRotVectorMag = await OrientationSensor.FromIdAsync(magRotVectorSensorDevice.Id);
                 if (clRotVectorMag != null)
                 {
-                    OrientationSensorReading magREading = clRotVectorMag.GetCurrentReading();
+                    clRotVectorMag.GetCurrentReading();
                 }
                 else {
                     LanletraSensorSupportFunc.LanletraLogDebugMessage("OnRotVectorMagAdded : clRotVectorMag is null\n", LanletraSensorSupportFunc.fptrLog);
@@ -204,7 +204,7 @@ namespace DalveMex
                 clRawCustomMag = await CustomSensor.FromIdAsync(magRawCustomSensorDevice.Id);
                 if (clRawCustomMag != null)
                 {
-                    CustomSensorReading magCustomReading = clRawCustomMag.GetCurrentReading();
+                    clRawCustomMag.GetCurrentReading();
                 }
                 else {
                     LanletraSensorSupportFunc.LanletraLogDebugMessage("OnRawCustomMagAdded : clRawCustomMag is null\n",LanletraSensorSupportFunc.fptrLog);
@@ -299,7 +299,7 @@ namespace DalveMex
                 clCompassMag = await Compass.FromIdAsync(magCompassSensorDevice.Id);
                 if (clCompassMag != null)
                 {
-                    CompassReading magReading = clCompassMag.GetCurrentReading();
+                    clCompassMag.GetCurrentReading();
                 }
                 else {
                     LanletraSensorSupportFunc.LanletraLogDebugMessage("OnCompassMagAdded : clCompassMag is null\n", LanletraSensorSupportFunc.fptrLog);
