@@ -7,7 +7,7 @@ namespace DalveMex
     using Windows.Devices.Sensors.Custom;
     using System.Runtime.InteropServices;
 
-    internal partial class LanletraSensorProximity
+    internal class LanletraSensorProximity
     {
         private static ProximitySensor clDefaultPRX = null;
         private static DeviceWatcher watcherDefaultPRX;
