@@ -222,7 +222,7 @@ namespace TelemetryTAWrapper
 
         public void Dispose()
         {
-            ((IDisposable)_collectorManager)?.Dispose();
+            _collectorManager?.Dispose();
         }
 
         void IAcknowledge.OnComplete(ISender sender)
