@@ -232,8 +232,7 @@ namespace TelemetryTAWrapper
 
         void IAcknowledge.OnError(ISender sender, Exception ex)
         {
-            string error = ex.Message;
-            Logger.Instance.WriteLog(ErrorLevel.Error, StringTable.GetString18() + sender.Name + StringTable.GetString20() + error);
+            Logger.Instance.WriteLog(ErrorLevel.Error, StringTable.GetString18() + sender.Name + StringTable.GetString20() + ex.Message);
         }
 
         // --- Interface Methods & Properties End --- //
