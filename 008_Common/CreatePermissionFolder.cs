@@ -61,7 +61,7 @@ namespace DateCollection.Common
                             InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.None,
                             AccessControlType.Allow));
 
-                        DirectoryInfo dirInfo = Directory.CreateDirectory(folderPath, dirSecurity);
+                        Directory.CreateDirectory(folderPath, dirSecurity);
                         if (!SetFileAttributes(folderPath, HIDDEN + NORMAL))
                         {
                             Trace.WriteLine(Constants.SET_ATTR_FAILED);
@@ -74,7 +74,7 @@ namespace DateCollection.Common
                 }
                 else
                 {
-                    DirectoryInfo dirInfo = Directory.CreateDirectory(folderPath);
+                    Directory.CreateDirectory(folderPath);
                 }
             }
         }

@@ -304,8 +304,7 @@ namespace DateCollection.Common
                 byte[] encryptContents = SecurityUtil.EncryptDataBytes(jobj.ToString(Formatting.Indented));
                 if (encryptContents != null)
                 {
-                    string encryptContentString = Convert.ToBase64String(encryptContents);
-                    File.WriteAllText(DATACOLLECTIONSTATUS_FILENAME, encryptContentString);
+                    File.WriteAllText(DATACOLLECTIONSTATUS_FILENAME, Convert.ToBase64String(encryptContents));
                 }
             }
             catch (Exception ex)
