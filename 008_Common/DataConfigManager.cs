@@ -18,12 +18,12 @@ namespace DateCollection.Common
                 JObject json = configMgr.config;
                 if(json != null && json.ContainsKey(Constants.COLLECTORS))
                 {
-                    JArray array = (JArray)json[Constants.COLLECTORS];
-                    foreach(JObject value in array)
+                    JArray collectors = (JArray)json[Constants.COLLECTORS];
+                    foreach(JObject collector in collectors)
                     {
-                        if((string)value[Constants.COLLECTOR_TYPE] == Constants.POWER_COLLECTOR_TYPE)
+                        if((string)collector[Constants.COLLECTOR_TYPE] == Constants.POWER_COLLECTOR_TYPE)
                         {
-                            this.pcmInfo = new PCMInfo(value);
+                            this.pcmInfo = new PCMInfo(collector);
                         }
                     }
                 }

@@ -64,8 +64,8 @@ namespace DateCollection.Common
             string collector = ctype.ToString();
             if (startedStatus != null && startedStatus.ContainsKey(collector))
             {
-                JArray agentObj = (JArray)startedStatus[collector];
-                foreach (JObject obj in agentObj)
+                JArray agents = (JArray)startedStatus[collector];
+                foreach (JObject obj in agents)
                 {
                     if (obj[Constants.AGENT_NAME]?.ToString() == agent)
                     {
@@ -103,11 +103,11 @@ namespace DateCollection.Common
                 }
                 else if (!IsStarted(agent, ctype))
                 {
-                    JArray agentObj = (JArray)startedStatus[collector];
+                    JArray agents = (JArray)startedStatus[collector];
                     JObject jobj = new JObject();
                     jobj[Constants.AGENT_NAME] = agent;
                     jobj[Constants.AGENT_START_TIME] = DateTime.Now;
-                    agentObj.Add(jobj);
+                    agents.Add(jobj);
                 }
 
                 WriteStatusFile(startedStatus);
@@ -128,8 +128,8 @@ namespace DateCollection.Common
             string collector = ctype.ToString();
             if (startedStatus != null && startedStatus.ContainsKey(collector))
             {
-                JArray agentObj = (JArray)startedStatus[collector];
-                if (agentObj.Count == 1)
+                JArray agents = (JArray)startedStatus[collector];
+                if (agents.Count == 1)
                 {
                     return true;
                 }
@@ -161,16 +161,16 @@ namespace DateCollection.Common
 
                 if (jobj != null && jobj.ContainsKey(collector))
                 {
-                    JArray agentObj = (JArray)jobj[collector];
-                    JArray newobj = new JArray();
-                    foreach (JObject obj in agentObj)
+                    JArray agents = (JArray)jobj[collector];
+                    JArray remainingAgents = new JArray();
+                    foreach (JObject obj in agents)
                     {
                         if (obj[Constants.AGENT_NAME]?.ToString() != agent)
                         {
-                            newobj.Add(obj);
+                            remainingAgents.Add(obj);
                         }
                     }
-                    jobj[collector] = newobj;
+                    jobj[collector] = remainingAgents;
 
                     WriteStatusFile(jobj);
                 }
@@ -200,8 +200,8 @@ namespace DateCollection.Common
                     string collector = ctype.ToString();
                     if (jobj.ContainsKey(collector))
                     {
-                        JArray obj = (JArray)jobj[collector];
-                        foreach (JObject agent in obj)
+                        JArray agents = (JArray)jobj[collector];
+                        foreach (JObject agent in agents)
                         {
                             if (!agent.ContainsKey(Constants.AGENT_NAME))
                             {
@@ -269,10 +269,10 @@ namespace DateCollection.Common
             {
                 JObject jobj = ReadStatusFile();
                 Dictionary<CollectorType, List<StartStatus>> collectDict = new Dictionary<CollectorType, List<StartStatus>>();
-                CollectorType[] vlist = (CollectorType[])Enum.GetValues(typeof(CollectorType));
-                foreach (var etype in vlist)
+                CollectorType[] collectorTypes = (CollectorType[])Enum.GetValues(typeof(CollectorType));
+                foreach (var collectorType in collectorTypes)
                 {
-                    string collector = etype.ToString();
+                    string collector = collectorType.ToString();
                     if (jobj.ContainsKey(collector))
                     {
                         var statusList = new List<StartStatus>();
@@ -285,7 +285,7 @@ namespace DateCollection.Common
                             };
                             statusList.Add(status);
                         }
-                        collectDict[etype] = statusList;
+                        collectDict[collectorType] = statusList;
                     }
                 }
                 return collectDict;
@@ -326,10 +326,10 @@ namespace DateCollection.Common
 
                     foreach (var agentItem in dictItem.Value)
                     {
-                        JObject jobj2 = new JObject();
-                        jobj2[Constants.AGENT_NAME] = agentItem.agent;
-                        jobj2[Constants.AGENT_START_TIME] = agentItem.startTime;
-                        jarray.Add(jobj2);
+                        JObject agentEntry = new JObject();
+                        agentEntry[Constants.AGENT_NAME] = agentItem.agent;
+                        agentEntry[Constants.AGENT_START_TIME] = agentItem.startTime;
+                        jarray.Add(agentEntry);
                     }
 
                     newJObj[collectorName] = jarray;
