@@ -13,7 +13,7 @@ namespace DateCollection.Common
         private static readonly object locker = new object();
 
         private const int HIDDEN = 2;
-        private const int NORMAL = 0x10;
+        private const int DIRECTORY = 0x10;
 
         [DllImport("kernel32.dll")]
         static extern bool SetFileAttributes(string path, int fileAttributes);
@@ -62,7 +62,7 @@ namespace DateCollection.Common
                             AccessControlType.Allow));
 
                         Directory.CreateDirectory(folderPath, dirSecurity);
-                        if (!SetFileAttributes(folderPath, HIDDEN + NORMAL))
+                        if (!SetFileAttributes(folderPath, HIDDEN + DIRECTORY))
                         {
                             Trace.WriteLine(Constants.SET_ATTR_FAILED);
                         }
