@@ -44,7 +44,7 @@ namespace PCMDataCollector
             if (cfg != null)
             {
                 ecSamplingRate = cfg.Config.CollectFrequency;
-                Logger.Instance.WriteLog(ErrorLevel.Info, Constants.VALUE + ecSamplingRate.ToString());
+                Logger.Instance.WriteLog(ErrorLevel.Info, Constants.EC_SAMPLING_RATE + ecSamplingRate.ToString());
             }
         }
 

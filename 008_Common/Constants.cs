@@ -109,7 +109,7 @@ namespace DateCollection.Common
         /// <summary>
         /// PCM data collector messages
         /// </summary>
-        public const string VALUE = "EC sampling rate from config: ";
+        public const string EC_SAMPLING_RATE = "EC sampling rate from config: ";
         public const string FAILED_PARSE_BINARY = "Failed to parse binary data: ";
         public const string LAST_QUERY_TIME = "Last query time: ";
         public const string LOCAL_TIME = ", first new sample: ";
