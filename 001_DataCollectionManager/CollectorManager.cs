@@ -41,8 +41,8 @@ namespace DataCollectionManager
 
         public uint _wmiNoticeMightLostSamplingRate = 60;
 
-        private string m_UpdateMutex = Strings.UpdateMutexName();
-        private string m_Method5MutexName = Strings.HWInterfaceMutexName();
+        private string m_UpdateMutexName = Strings.UpdateMutexName();
+        private string m_HWInterfaceMutexName = Strings.HWInterfaceMutexName();
         private string m_SupportedCollectorTypesFile = Strings.SupportedCollectorTypesFileName();
         private string m_cachedSupportedCollectorTypesFile = Strings.CachedSupportedCollectorTypesFileName();
         private string clientId = Strings.DefaultClientId();
@@ -478,9 +478,9 @@ namespace DataCollectionManager
                     return ResultFailure;
                 }
 
-                using (var m_HWInterfaceMutex = new System.Threading.Mutex(false, m_Method5MutexName))
+                using (var hwInterfaceMutex = new System.Threading.Mutex(false, m_HWInterfaceMutexName))
                 {
-                    if (!m_HWInterfaceMutex.WaitOne())
+                    if (!hwInterfaceMutex.WaitOne())
                     {
                         Logger.Instance.WriteLog(ErrorLevel.Error, Strings.MutexWaitFailedLog());
                         return ResultFailure;
@@ -499,7 +499,7 @@ namespace DataCollectionManager
                         StopECOperations();
                         Logger.Instance.WriteLog(ErrorLevel.Error, Strings.StartCollectingFailedLog());
                     }
-                    m_HWInterfaceMutex.ReleaseMutex();
+                    hwInterfaceMutex.ReleaseMutex();
                     Logger.Instance.WriteLog(ErrorLevel.Info, Strings.StartCollectingFinishedLog());
                     SetECStartCheckTimer();
                     return enviromentCheckRes ? ResultSuccess : ResultFailure;
@@ -554,9 +554,9 @@ namespace DataCollectionManager
                 }
                 else
                 {
-                    using (var m_HWInterfaceMutex = new System.Threading.Mutex(false, m_Method5MutexName))
+                    using (var hwInterfaceMutex = new System.Threading.Mutex(false, m_HWInterfaceMutexName))
                     {
-                        if (!m_HWInterfaceMutex.WaitOne())
+                        if (!hwInterfaceMutex.WaitOne())
                         {
                             Logger.Instance.WriteLog(ErrorLevel.Error, Strings.MutexWaitFailedLog());
                             return false;
@@ -570,7 +570,7 @@ namespace DataCollectionManager
                         {
                             Logger.Instance.WriteLog(ErrorLevel.Error, Strings.StopCollectingFailedLog());
                         }
-                        m_HWInterfaceMutex.ReleaseMutex();
+                        hwInterfaceMutex.ReleaseMutex();
                         return res;
                     }
                 }
@@ -979,7 +979,7 @@ namespace DataCollectionManager
         /// </summary>
         private bool ReceiveSensorDataFromECAndInsertOrUpdateSensorDataEx(bool isTimerTriggeredUpdate = false)
         {
-            using (var updateMutex = new System.Threading.Mutex(false, m_UpdateMutex))
+            using (var updateMutex = new System.Threading.Mutex(false, m_UpdateMutexName))
             {
                 try
                 {
