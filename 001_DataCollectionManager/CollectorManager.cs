@@ -89,7 +89,7 @@ namespace DataCollectionManager
             if (supportedCollectorTypes.Contains(CollectorType.PCM))
             {
                 var pcmDataCollector = new PcmDataCollector(new PcmSampleDataRepository(clientID));
-                pcmDataCollector.ExecuteECPM1WriteWMI = new Func<List<ECPM1Config>, bool>(SendCommandInsertOrUpdateData2);
+                pcmDataCollector.ExecuteECPM1WriteWMI = new Func<List<ECPM1Config>, bool>(WriteECPM1Configs);
                 _wmiNoticeMightLostSamplingRate = pcmDataCollector.ecSamplingRate;
                 DataCollectorFactory.RegisterCollector(CollectorType.PCM, pcmDataCollector);
             }
@@ -375,7 +375,7 @@ namespace DataCollectionManager
         /// <summary>
         /// ECPM1の設定をWMI経由でECに書き込み、読み戻して確認する
         /// </summary>
-        private bool SendCommandInsertOrUpdateData2(List<ECPM1Config> configs)
+        private bool WriteECPM1Configs(List<ECPM1Config> configs)
         {
             bool result = false;
             for (uint num = 0; num < this.commandSendMaxTryCount; ++num)
