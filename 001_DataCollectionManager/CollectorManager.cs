@@ -743,13 +743,13 @@ namespace DataCollectionManager
             }
         }
 
-        private bool IsProcessRunning(string name)
+        private bool IsServiceRunning(string name)
         {
             try
             {
-                using (ServiceController serivceController = new ServiceController(name))
+                using (ServiceController serviceController = new ServiceController(name))
                 {
-                    return serivceController.Status == ServiceControllerStatus.Running;
+                    return serviceController.Status == ServiceControllerStatus.Running;
                 }
             }
             catch
@@ -764,7 +764,7 @@ namespace DataCollectionManager
             {
                 if (ECPM1Watcher != null)
                 {
-                    if (ECPM1Watcher.Site==null && IsProcessRunning(Strings.DriverServiceName()) && IsProcessRunning(Strings.MonitorServiceName()))
+                    if (ECPM1Watcher.Site==null && IsServiceRunning(Strings.DriverServiceName()) && IsServiceRunning(Strings.MonitorServiceName()))
                     {
                         ECPM1Watcher.Stop();
                         ECPM1Watcher.EventArrived -= OnReceiveECPM1Message;
