@@ -149,10 +149,10 @@ namespace DataCollectionManager
                 {
                     WriteReadBuf[0] = Convert.ToByte(CommandGetSupportDevicesLow);
                     WriteReadBuf[1] = 0x01;
-                    byte[] recvBuf2;
-                    if (_wmi.ExecuteWmiMethod(WmiCommandECRead, WmiCommandTypeEC, 2u, SizeOut.SIZE_128, WriteReadBuf, out recvBuf2))
+                    byte[] supportedDevicesBuf;
+                    if (_wmi.ExecuteWmiMethod(WmiCommandECRead, WmiCommandTypeEC, 2u, SizeOut.SIZE_128, WriteReadBuf, out supportedDevicesBuf))
                     {
-                        BitArray bits = new BitArray(new byte[] { recvBuf2[0] });
+                        BitArray bits = new BitArray(new byte[] { supportedDevicesBuf[0] });
                         bool[] bitArray = new bool[8];
                         bits.CopyTo(bitArray, 0);
 
@@ -248,8 +248,8 @@ namespace DataCollectionManager
         {
             try
             {
-                using var Mbos = new ManagementObjectSearcher(Strings.DriverQuery());
-                using var results = Mbos.Get();
+                using var searcher = new ManagementObjectSearcher(Strings.DriverQuery());
+                using var results = searcher.Get();
                 foreach (ManagementObject queryObj in results)
                 {
                     if (queryObj.Properties[Strings.DriverPropertyName()] != null
@@ -280,8 +280,8 @@ namespace DataCollectionManager
         {
             try
             {
-                using var Mbos = new ManagementObjectSearcher(Strings.ModelQuery());
-                using var results = Mbos.Get();
+                using var searcher = new ManagementObjectSearcher(Strings.ModelQuery());
+                using var results = searcher.Get();
                 foreach (ManagementBaseObject queryObj in results)
                 {
                     var value = queryObj[Strings.ModelPropertyName()];
@@ -378,7 +378,7 @@ namespace DataCollectionManager
         private bool WriteECPM1Configs(List<ECPM1Config> configs)
         {
             bool result = false;
-            for (uint num = 0; num < this.commandSendMaxTryCount; ++num)
+            for (uint attempt = 0; attempt < this.commandSendMaxTryCount; ++attempt)
             {
                 bool sendCommandResult = true;
                 foreach (ECPM1Config config in configs)
@@ -877,7 +877,7 @@ namespace DataCollectionManager
         private bool InsertOrUpdateSensorDataEx(byte[] sensorData, int size, bool isTimerTriggeredUpdate, ref List<IDataElement> dataElements)
         {
             //デバイスがスマートバッテリに対応しているかどうかを確認
-            bool enable_accel = BiosHelper.IsSmartBatterySupported();
+            bool isSmartBatterySupported = BiosHelper.IsSmartBatterySupported();
 
             int pos = 0;
             using (var memoryStream = new MemoryStream(sensorData, 0, size))
@@ -935,8 +935,8 @@ namespace DataCollectionManager
                                 {
                                     break;
                                 }
-                                var tmp = new byte[len];
-                                if (memoryStream.Read(tmp, 0, len) == len)
+                                var contentBlock = new byte[len];
+                                if (memoryStream.Read(contentBlock, 0, len) == len)
                                 {
                                     pos = pos + len;
 
@@ -944,7 +944,7 @@ namespace DataCollectionManager
                                     {
                                         TimeZoneInfo.ClearCachedData();
                                         var dataCollector = DataCollectorFactory.GetCollector(type);
-                                        if (!enable_accel)
+                                        if (!isSmartBatterySupported)
                                         {
                                             switch (type)
                                             {
@@ -956,7 +956,7 @@ namespace DataCollectionManager
                                                     break;
                                             }
                                         }
-                                        dataCollector.ParseBinaryData(tmp, len, type, ref dataElements);
+                                        dataCollector.ParseBinaryData(contentBlock, len, type, ref dataElements);
                                     }
                                 }
                             }
