@@ -89,7 +89,7 @@ namespace DataCollectionManager
             if (supportedCollectorTypes.Contains(CollectorType.PCM))
             {
                 var pcmDataCollector = new PcmDataCollector(new PcmSampleDataRepository(clientID));
-                pcmDataCollector.ExecuteECPM1WriteWMI = new Func<List<ECPM1Config>, bool>(WriteECPM1Configs);
+                pcmDataCollector.ExecuteECPM1WriteWMI = WriteECPM1Configs;
                 _wmiNoticeMightLostSamplingRate = pcmDataCollector.ecSamplingRate;
                 DataCollectorFactory.RegisterCollector(CollectorType.PCM, pcmDataCollector);
             }
@@ -793,7 +793,6 @@ namespace DataCollectionManager
             try
             {
                 var hostname = Strings.WmiHostName();
-                string queryString;
                 if (!hostname.Equals(Strings.WmiHostName(), StringComparison.OrdinalIgnoreCase))
                 {
                     var connectionOptions = new ConnectionOptions();
@@ -808,8 +807,7 @@ namespace DataCollectionManager
                 }
 
                 EcScope.Connect();
-                queryString = Strings.WmiEventQuery();
-                ECPM1Watcher = new ManagementEventWatcher(EcScope, new EventQuery(queryString));
+                ECPM1Watcher = new ManagementEventWatcher(EcScope, new EventQuery(Strings.WmiEventQuery()));
                 ECPM1Watcher.EventArrived += OnReceiveECPM1Message;
                 ECPM1Watcher.Start();
             }
