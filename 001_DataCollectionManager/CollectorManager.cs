@@ -912,7 +912,7 @@ namespace DataCollectionManager
                             Logger.Instance.WriteLog(ErrorLevel.Warning, Strings.EndMarkTimerLogPrefix() + pos.ToString());
                             break;
                         }
-                        if (headerBytes[0] == 0x00)
+                        if (type == DataType.DATA_UNKNOWN)
                         {
                             int readsize = 12;   // サイズはPcmSampleDataのサイズとする
                             if (pos + 2 + readsize > size)
