@@ -211,7 +211,7 @@ namespace IXVEVO.Displays.DisplayHandler
                 }
 
 
-                var calculatedCurve = System.Math.Truncate(Convert.ToInt32(curveConsumption, 16) / 100.0 * 10) / 10.0;
+                var calculatedCurve = Math.Truncate(Convert.ToInt32(curveConsumption, 16) / 100.0 * 10) / 10.0;
 
                 var watt = Convert.ToInt32(wattConsumption, 16) + calculatedCurve;
 

@@ -137,7 +137,7 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
                     {
                         var vcpValue = 0;
                         var outResult = MonitorVcpHandler.GetVcpFeature(monitorModel.MonitorHandle, (byte)VcpControlCode.BrightnessControl, out vcpValue);
-                        monitorModel.IsDdcWorking = outResult ? true : false;
+                        monitorModel.IsDdcWorking = outResult;
                         logger.WriteLog(EventLevel.Informational,
                             $"{monitorModel.ModelName} # DDC is Working status :{monitorModel.IsDdcWorking}");
                         if (!monitorModel.IsDdcWorking)
@@ -145,7 +145,7 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
                             this.logger.WriteLog(EventLevel.Informational, "Retrying DDC check....");
                             Thread.Sleep(3000);
                             outResult = MonitorVcpHandler.GetVcpFeature(monitorModel.MonitorHandle, (byte)VcpControlCode.BrightnessControl, out vcpValue);
-                            monitorModel.IsDdcWorking = outResult ? true : false;
+                            monitorModel.IsDdcWorking = outResult;
                             logger.WriteLog(EventLevel.Informational,
                                 $"{monitorModel.ModelName}## DDC is Working :{monitorModel.IsDdcWorking}");
                             if (monitorModel.IsDdcWorking == false)
@@ -360,8 +360,6 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
                 var displayConfigPathInfo = new DisplayConfigPathInfo[numberOfPaths];
                 var displayConfigModeInfo = new DisplayConfigModeInfo[numberOfModes];
 
-                var pathSize = Marshal.SizeOf(typeof(DisplayConfigPathInfo));
-                var modeSize = Marshal.SizeOf(typeof(DisplayConfigModeInfo));
                 WinApi.QueryDisplayConfig(
                     QueryDeviceConfigFlags.QdcDatabaseCurrent,
                     ref numberOfPaths,
@@ -585,9 +583,8 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
                 throw new Win32Exception(result);
             }
 
-            foreach (var displayConfigPathInfo1 in displayConfigPathInfo)
+            foreach (var path in displayConfigPathInfo)
             {
-                var path = displayConfigPathInfo1;
                 var displayconfigSourceDeviceName = new DisplayconfigSourceDeviceName();
                 displayconfigSourceDeviceName.header.type =
                     DisplayconfigDeviceInfoType.DisplayconfigDeviceInfoGetSourceName;
@@ -664,8 +661,7 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
                 {
                     var monitorInfoEx2 = monitorInfoEx;
                     monitorInfoEx2.DeviceName = displayDevice.DeviceName;
-                    var deviceId = displayDevice.DeviceID;
-                    var monitorid = GetUidFromDeviceId(deviceId);
+                    var monitorid = GetUidFromDeviceId(displayDevice.DeviceID);
                     logger.WriteLog(EventLevel.Informational, "Duplicate mode #Adding to monitorInfos - " + displayDevice.DeviceName + " UID:" + monitorid);
                     if (!string.IsNullOrEmpty(monitorid))
                     {
@@ -691,8 +687,7 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
                     if (!CheckMonitorInfos(displayDevice.DeviceName))
                     {
                         monitorInfoEx.DeviceName = displayDevice.DeviceName;
-                        var deviceId = displayDevice.DeviceID;
-                        var monitorid = GetUidFromDeviceId(deviceId);
+                        var monitorid = GetUidFromDeviceId(displayDevice.DeviceID);
                         logger.WriteLog(EventLevel.Informational, "1st caseExtented_ShowOnly1_2#Adding to monitorInfos - Name :" + monitorInfoEx.DeviceName + " UID:" + monitorid);
                         if (!string.IsNullOrEmpty(monitorid))
                         {
@@ -709,17 +704,15 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
                         if (CheckMonitorInfos(listIdCollections[item].DeviceName)) continue;
                         if (listIdCollections[item].DeviceName == displayDevice.DeviceName)
                         {
-                            var uid = displayDevice.DeviceID;
                             monitorInfoEx.DeviceName = displayDevice.DeviceName;
-                            var monitorid = GetUidFromDeviceId(uid);
+                            var monitorid = GetUidFromDeviceId(displayDevice.DeviceID);
                             if (string.IsNullOrEmpty(monitorid)) break;
                             monitorInfos.Add(new MonitorInfoWithHandle(hMonitor, monitorInfoEx, displayDevice.DeviceString, monitorid));
                             break;
                         }
                         if (displayMode != DisplayConfigTopologyId.External) continue;
                         monitorInfoEx.DeviceName = listIdCollections[item].DeviceName;
-                        var itemUid = item;
-                        var monitorId1 = GetUidFromDeviceId(itemUid);
+                        var monitorId1 = GetUidFromDeviceId(item);
                         logger.WriteLog(EventLevel.Informational, "currentDisplayMode = External (show only2) ###Adding to monitorInfos - Name :" + monitorInfoEx.DeviceName + " UID:" + monitorId1);
                         if (string.IsNullOrEmpty(monitorId1)) break;
                         monitorInfos.Add(new MonitorInfoWithHandle(hMonitor, monitorInfoEx, displayDevice.DeviceString, monitorId1));
@@ -775,7 +768,7 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
             {
                 using var searcher = new ManagementObjectSearcher(
                     @"root\WMI",
-                    "SELECT InstanceName, " + "VideoOutputTechnology" + " FROM " + "WmiMonitorConnectionParams" + string.Empty);
+                    "SELECT InstanceName, VideoOutputTechnology FROM WmiMonitorConnectionParams");
 
                 using var results = searcher.Get();
                 foreach (var queryObj in results)
@@ -818,7 +811,6 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
         /// <param name="monitorModelSet">The monitor models to fill.</param>
         public void GetCurrentScaleAndLayout(ref List<MonitorModel> monitorModelSet)
         {
-            var resolution = string.Empty;
             try
             {
                 foreach (var monitorModel in monitorModelSet)
@@ -832,8 +824,7 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
                     }
                     var devMode = new DevMode();
                     if (WinApi.EnumDisplaySettings(deviceName, EnumCurrentSettings, ref devMode) == 0) continue;
-                    resolution = $"{devMode.dmPelsWidth} X {devMode.dmPelsHeight}";
-                    monitorModel.CurrrentResolution = resolution;
+                    monitorModel.CurrrentResolution = $"{devMode.dmPelsWidth} X {devMode.dmPelsHeight}";
                     monitorModel.CurrentFrequency = devMode.dmDisplayFrequency;
                     monitorModel.DisplayOrientation = (DisplayOrientation)devMode.dmDisplayOrientation;
                 }
@@ -854,11 +845,8 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
             {
                 foreach (var monitorModel in monitorModelSet)
                 {
-                    var frequencies = 0;
                     string resolutionMax = null;
                     var deviceName = monitorModel.DeviceName;
-                    var displayDevice = new DisplayDevice();
-                    displayDevice.cb = Marshal.SizeOf(displayDevice);
                     var findIndex = deviceName.IndexOf(@"\Monitor", StringComparison.Ordinal);
 
                     if (findIndex != -1)
@@ -890,8 +878,7 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
                         }
                         enumId++;
                     }
-                    frequencies = frequencyCollection.DefaultIfEmpty().Max(z => z);
-                    monitorModel.MaximumFrequency = frequencies;
+                    monitorModel.MaximumFrequency = frequencyCollection.DefaultIfEmpty().Max();
                     monitorModel.MaximumResolution = resolutionMax;
                 }
             }
