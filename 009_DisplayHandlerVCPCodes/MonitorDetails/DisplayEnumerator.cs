@@ -776,7 +776,7 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
                     string[] uid = null;
                     var instance = queryObj.Properties["InstanceName"].Value.ToString();
                     var video = Convert.ToUInt32(queryObj.Properties["VideoOutputTechnology"].Value);
-                    if (string.IsNullOrEmpty(instance) || string.IsNullOrEmpty(video.ToString()) || video == 0x80000000 || video == 11)
+                    if (string.IsNullOrEmpty(instance) || string.IsNullOrEmpty(video.ToString()) || video == (uint)DisplayconfigVideoOutputTechnology.DisplayconfigOutputTechnologyInternal || video == 11)
                     {
                         continue;
                     }

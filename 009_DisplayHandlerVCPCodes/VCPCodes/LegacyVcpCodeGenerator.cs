@@ -27,7 +27,7 @@ namespace IXVEVO.Displays.DisplayHandler.VCPCodes
             switch (vcpCommand)
             {
                 case CommandID.Brightness:
-                    vcpCommandByte = 0x10;
+                    vcpCommandByte = (byte)VcpControlCode.BrightnessControl;
                     featureType = FeatureType.Continuous;
                     break;
                 case CommandID.BacklightHours:
