@@ -8,11 +8,11 @@ namespace IXVEVO.Displays.DisplayHandler.Model
     /// </summary>
     public class MonitorInfoWithHandle
     {
-        public MonitorInfoWithHandle(IntPtr monitorHandle, MonitorInfoEx monitorInfo, string useFriendlyName, string uid)
+        public MonitorInfoWithHandle(IntPtr monitorHandle, MonitorInfoEx monitorInfo, string userFriendlyName, string uid)
         {
             MonitorHandle = monitorHandle;
             MonitorInfo = monitorInfo;
-            UseFriendlyName = useFriendlyName;
+            UserFriendlyName = userFriendlyName;
             Uid = uid;
         }
 
@@ -20,7 +20,7 @@ namespace IXVEVO.Displays.DisplayHandler.Model
 
         public MonitorInfoEx MonitorInfo { get; }
 
-        public string UseFriendlyName { get; }
+        public string UserFriendlyName { get; }
 
         public string Uid { get; }
     }

@@ -477,7 +477,7 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
                             var monitorModel = new MonitorModel
                             {
                                 DeviceName = monitorInfo.MonitorInfo.DeviceName,
-                                UserFriendlyName = monitorInfo.UseFriendlyName,
+                                UserFriendlyName = monitorInfo.UserFriendlyName,
                                 Uid = monitorInfo.Uid
                             };
 
