@@ -659,13 +659,13 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
             {
                 for (uint id = 0; WinApi.EnumDisplayDevices(deviceName, id, ref displayDevice, 1); id++)
                 {
-                    var monitorInfoEx2 = monitorInfoEx;
-                    monitorInfoEx2.DeviceName = displayDevice.DeviceName;
+                    var duplicateMonitorInfoEx = monitorInfoEx;
+                    duplicateMonitorInfoEx.DeviceName = displayDevice.DeviceName;
                     var monitorid = GetUidFromDeviceId(displayDevice.DeviceID);
                     logger.WriteLog(EventLevel.Informational, "Duplicate mode #Adding to monitorInfos - " + displayDevice.DeviceName + " UID:" + monitorid);
                     if (!string.IsNullOrEmpty(monitorid))
                     {
-                        monitorInfos.Add(new MonitorInfoWithHandle(hMonitor, monitorInfoEx2, displayDevice.DeviceString, monitorid));
+                        monitorInfos.Add(new MonitorInfoWithHandle(hMonitor, duplicateMonitorInfoEx, displayDevice.DeviceString, monitorid));
 
                     }
                 }
@@ -712,10 +712,10 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
                         }
                         if (displayMode != DisplayConfigTopologyId.External) continue;
                         monitorInfoEx.DeviceName = listIdCollections[item].DeviceName;
-                        var monitorId1 = GetUidFromDeviceId(item);
-                        logger.WriteLog(EventLevel.Informational, "currentDisplayMode = External (show only2) ###Adding to monitorInfos - Name :" + monitorInfoEx.DeviceName + " UID:" + monitorId1);
-                        if (string.IsNullOrEmpty(monitorId1)) break;
-                        monitorInfos.Add(new MonitorInfoWithHandle(hMonitor, monitorInfoEx, displayDevice.DeviceString, monitorId1));
+                        var externalMonitorId = GetUidFromDeviceId(item);
+                        logger.WriteLog(EventLevel.Informational, "currentDisplayMode = External (show only2) ###Adding to monitorInfos - Name :" + monitorInfoEx.DeviceName + " UID:" + externalMonitorId);
+                        if (string.IsNullOrEmpty(externalMonitorId)) break;
+                        monitorInfos.Add(new MonitorInfoWithHandle(hMonitor, monitorInfoEx, displayDevice.DeviceString, externalMonitorId));
                         break;
                     }
                 }
@@ -773,7 +773,7 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
                 using var results = searcher.Get();
                 foreach (var queryObj in results)
                 {
-                    string[] uid = null;
+                    string[] instanceParts = null;
                     var instance = queryObj.Properties["InstanceName"].Value.ToString();
                     var video = Convert.ToUInt32(queryObj.Properties["VideoOutputTechnology"].Value);
                     if (string.IsNullOrEmpty(instance) || string.IsNullOrEmpty(video.ToString()) || video == (uint)DisplayconfigVideoOutputTechnology.DisplayconfigOutputTechnologyInternal || video == 11)
@@ -782,19 +782,19 @@ namespace IXVEVO.Displays.DisplayHandler.MonitorDetails
                     }
                     if (instance.Contains("&"))
                     {
-                        uid = instance.Split('&');
+                        instanceParts = instance.Split('&');
                     }
 
-                    if (uid == null) continue;
-                    var serialNumber = uid[3];
-                    if (serialNumber.Contains('_'))
+                    if (instanceParts == null) continue;
+                    var uid = instanceParts[3];
+                    if (uid.Contains('_'))
                     {
-                        serialNumber = serialNumber.Split('_')[0];
+                        uid = uid.Split('_')[0];
                     }
-                    if (!displays.ContainsKey(serialNumber))
+                    if (!displays.ContainsKey(uid))
                     {
-                        displays.Add(serialNumber, video);
-                        this.logger.WriteLog(EventLevel.Informational, string.Format("Filling UID-Video collection{0} : {1}", serialNumber, video));
+                        displays.Add(uid, video);
+                        this.logger.WriteLog(EventLevel.Informational, string.Format("Filling UID-Video collection{0} : {1}", uid, video));
                     }
                 }
             }
