@@ -6,13 +6,13 @@ using System.Text;
 using DateCollection.Common;
 
 /// <summary>
-/// DataConfig.json beside DateCollection.Common.dll, signed with Program.snk as 008_Common/sign-config.csx does.
+/// DataConfig.json beside DateCollection.Common.dll, signed with Program.snk as Common/sign-config.csx does.
 /// </summary>
 internal static class TestConfig
 {
     private static readonly string Root = Path.Combine(Path.GetDirectoryName(typeof(TestConfig).Assembly.Location), "../../../../..");
     public static readonly string ConfigFile = Path.GetDirectoryName(typeof(Logger).Assembly.Location) + Constants.DATA_CONFIG_FILENAME;
-    public static readonly string ShippedText = File.ReadAllText(Path.Combine(Root, "008_Common/DataConfig.json"));
+    public static readonly string ShippedText = File.ReadAllText(Path.Combine(Root, "Common/DataConfig.json"));
     public static readonly string ShippedJson = ShippedText.Remove(ShippedText.LastIndexOf(Environment.NewLine));
     public const string LogDir = "C:\\ProgramData\\IXVEVO\\TelemetryDataCollector/Logs";
 

@@ -1,9 +1,9 @@
 // Signs DataConfig.json with Program.snk: the last line becomes the base64 RSA-SHA256 signature of the text before it.
-// Run from the repository root: csharp -s 008_Common/sign-config.csx [config file] [key file]
+// Run from the repository root: csharp -s Common/sign-config.csx [config file] [key file]
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
-string config = Args.Length > 0 ? Args[0] : "008_Common/DataConfig.json";
+string config = Args.Length > 0 ? Args[0] : "Common/DataConfig.json";
 var rsa = new RSACryptoServiceProvider();
 rsa.ImportCspBlob(File.ReadAllBytes(Args.Length > 1 ? Args[1] : "Program.snk"));
 string text = File.ReadAllText(config).TrimEnd();
